@@ -1,0 +1,137 @@
+using UnityEngine;
+using System;
+using System.Collections.Generic;
+using System.Text;
+
+public class GPSNetworkStreamRead
+{
+	public string header { get; private set; }
+	private Queue<string> readerQueue;
+	
+	public GPSNetworkStreamRead ()
+	{
+	}
+	
+	public GPSNetworkStreamRead (byte[] data)
+	{
+		this.Deserialize(data);
+	}
+	
+	////	VALUES	////
+
+	public virtual void Read(out float value)
+	{
+		if(this.readerQueue.Count == 0) {
+			value = 0;
+			return;
+		}
+
+		string current = this.readerQueue.Dequeue();
+		if(!float.TryParse(current, out value)) {
+			value = 0;
+		}
+	}
+
+	public virtual void Read(out int value)
+	{
+		if(this.readerQueue.Count == 0) {
+			value = 0;
+			return;
+		}
+		string current = this.readerQueue.Dequeue();
+		if(!int.TryParse(current, out value)) {
+			value = 0;
+		}
+	}
+
+	public virtual void Read(out bool value)
+	{
+		int v;
+		if(this.readerQueue.Count == 0) {
+			v = 0;
+		}
+		else {
+			string current = this.readerQueue.Dequeue();
+			if(!int.TryParse(current, out v)) {
+				v=0;
+			}
+		}
+		value = (v==1);
+	}
+
+	public virtual void Read(out string value)
+	{
+		if(this.readerQueue.Count == 0) {
+			value = string.Empty;
+			return;
+		}
+		value = this.readerQueue.Dequeue();
+	}
+
+	public virtual void Read(out Vector3 value)
+	{
+
+		if(this.readerQueue.Count == 0) {
+			value = Vector3.zero;
+			return;
+		}
+
+		string current = this.readerQueue.Dequeue();
+		string[] xyz = current.Split(',');
+
+		value = new Vector3();
+		if(!float.TryParse(xyz[0], out value.x)) {
+			value.x = 0;
+		}
+		if(!float.TryParse(xyz[1], out value.y)) {
+			value.y = 0;
+		}
+		if(!float.TryParse(xyz[2], out value.z)) {
+			value.z = 0;
+		}
+	}
+	
+	public virtual void Read(out Quaternion value)
+	{
+		
+		if(this.readerQueue.Count == 0) {
+			value = Quaternion.identity;
+			return;
+		}		
+
+		string current = this.readerQueue.Dequeue();
+		string[] xyzw = current.Split(',');
+		
+		value = new Quaternion();
+		if(!float.TryParse(xyzw[0], out value.x)) {
+			value.x = 0;
+		}
+		if(!float.TryParse(xyzw[1], out value.y)) {
+			value.y = 0;
+		}
+		if(!float.TryParse(xyzw[2], out value.z)) {
+			value.z = 0;
+		}
+		if(!float.TryParse(xyzw[3], out value.w)) {
+			value.w = 0;
+		}
+	}
+
+	////	SERIALIZATION / READ WRITE	////
+	
+	public virtual void Deserialize (byte[] data)
+	{
+		string tmp = Encoding.UTF8.GetString(data);
+		
+		int headerIndex = tmp.IndexOf("#");
+		this.header = tmp.Substring(0, headerIndex);
+		tmp = tmp.Remove(0, headerIndex+1);
+		
+		string[] s = tmp.Split("|".ToCharArray());
+		if(this.readerQueue != null) {
+			this.readerQueue.Clear();
+		}
+		
+		this.readerQueue = new Queue<string>(s);
+	}
+}

@@ -297,7 +297,9 @@ public class AdManager : MonoBehaviour
 	
 	public static void Init()
 	{
-
+		// Creates the instance (its Awake starts the SDKs) and loads the first interstitial, so the
+		// schedule's interstitial slots can show one.
+		LoadIntestitial();
 	}
 
 	public static void ShowSkippableVideo()

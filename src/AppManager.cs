@@ -136,5 +136,6 @@ public class AppManager : MonoBehaviour
 		}
 
 		initialized = true;
+		PlayerPrefsObject.UpdateToLastVersion();
 	}
 }

@@ -272,7 +272,7 @@ public class CollectableGroup : MonoBehaviour
 		if (ppGroup.isDone)
 		{
 			totalItems = ppGroup.totalItems;
-			remainingItems = totalItems;
+			remainingItems = 0;
 		}
 		else
 		{

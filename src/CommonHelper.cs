@@ -1,7 +1,5 @@
 using FluffyUnderware.DevTools.Extensions;
 
-using SystemHelper;
-
 using System;
 using System.Collections;
 using System.IO;

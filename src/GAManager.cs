@@ -73,7 +73,7 @@ public class GAManager : MonoBehaviour, ISerializationCallbackReceiver
 		instance.ga.LogScreen(string.Format(format, args));
 	}
 
-	public static void LogEvent(string eventCategory, string eventAction, string eventLabel, int value)
+	public static void LogEvent(string eventCategory, string eventAction, string eventLabel, int value = 0)
 	{
 		if (instance.disableReport) return;
 		instance.ga.LogEvent(eventCategory, eventAction, eventLabel, value);

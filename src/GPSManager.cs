@@ -180,6 +180,7 @@ public class GPSManager : MonoBehaviour
 		if (disableReport) Debugger.LogWarning("REMEBER BEFORE UPLOAD  ->  #############################    GPSManager.disableReport = true    #############################");
 
 		PlayGamesClientConfiguration config = new PlayGamesClientConfiguration.Builder()
+			.WithInvitationDelegate(OnInvitationReceived)
 			.Build();
 
 		PlayGamesPlatform.InitializeInstance(config);
@@ -399,6 +400,7 @@ public class GPSManager : MonoBehaviour
 			{
 				failedCallback(EventSenderType.Leaderboard, leaderboardId, rowCount);
 			}
+			return;
 		}
 
 		PlayGamesPlatform.Instance.LoadScores(leaderboardId, LeaderboardStart.PlayerCentered, rowCount, LeaderboardCollection.Public, LeaderboardTimeSpan.AllTime, (LeaderboardScoreData data) =>
@@ -502,8 +504,8 @@ public class GPSManager : MonoBehaviour
 	#region Static
 	public static void Init()
 	{
-
-
+		// The instance's Awake starts Play Games.
+		if (!instance.initialized) instance.Initialize();
 	}
 	#endregion
 }

@@ -199,6 +199,7 @@ public class GPSNetwork : MonoBehaviour, RealTimeMultiplayerListener
 		if(success) {
 			_me = PlayGamesPlatform.Instance.RealTime.GetSelf();
 			_master = _me;
+			_updateNetworkTime = true;
 			if(GPSNetwork.onJoinedRoom != null) {
 				GPSNetwork.onJoinedRoom();
 			}
@@ -236,6 +237,7 @@ public class GPSNetwork : MonoBehaviour, RealTimeMultiplayerListener
 		this._participants.Clear();
 		this.participantsReady.Clear();
 		this._ready = false;
+		this._updateNetworkTime = false;
 		if(GPSNetwork.onLeftRoom != null) {
 			GPSNetwork.onLeftRoom();
 		}
@@ -429,6 +431,7 @@ public class GPSNetwork : MonoBehaviour, RealTimeMultiplayerListener
 				}
 			}
 		}
+		this.UpdateMasterParticipant();
 	}
 
 	protected virtual void UpdateMasterParticipant ()

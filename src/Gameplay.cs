@@ -1179,7 +1179,7 @@ public class Gameplay : MonoBehaviourSingleton<Gameplay>
                     // Won!
                     this.catchingTimeout = 0;
 
-                    this.EndChase (ThiefModeResult.Catched);
+                    this.EndChase (ThiefModeResult.Escape);
                     this.escapingPanel.Show ();
                 }
             }
@@ -1223,7 +1223,7 @@ public class Gameplay : MonoBehaviourSingleton<Gameplay>
                 this._isCatching = false;
                 this.catchingTimeout = 0;
 
-                this.EndChase (ThiefModeResult.Escape);
+                this.EndChase (ThiefModeResult.Catched);
                 this.catchingSplashScreen.Show ();
             }
         }
@@ -1666,9 +1666,8 @@ public class Gameplay : MonoBehaviourSingleton<Gameplay>
     protected virtual void EscapingThiefSplashScreen_OnAlphaFinish ()
     {
         MonoBehaviourHelper.SetTimeout (this, () => {            
-            // Only the base amount comes from creditsByLose, while the level bonus is computed
-            // from creditsByCatching.
-            int levelCredits = Mathf.RoundToInt (GameSettings.creditsByCatching * this.opponentLevel) * Mathf.Abs ((int)this.playerCar.carClass - 3);
+            // The base amount and the level bonus both come from creditsByLose, as in SetChaseCredits.
+            int levelCredits = Mathf.RoundToInt (GameSettings.creditsByLose * this.opponentLevel) * Mathf.Abs ((int)this.playerCar.carClass - 3);
             int credits = GameSettings.creditsByLose + levelCredits;
             this.SetCredits (-credits, string.Format ("{0}.00 cr. (-{1}.00)", credits, levelCredits), Color.red);
 

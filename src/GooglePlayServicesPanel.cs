@@ -71,6 +71,11 @@ public class GooglePlayServicesPanel : MonoBehaviour
         GPSManager.onSignedOut -= OnSignedOut;
     }
 
+    protected virtual void Start()
+    {
+        StartCoroutine(TrySignIn());
+    }
+
     /// <summary>
     /// Waits one frame, then trySignInDelay seconds, before asking GPSManager to sign in
     /// trySignInNumber times; only when trySignInAtStart is set.

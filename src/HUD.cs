@@ -221,7 +221,7 @@ public class HUD : MonoBehaviour
                 // Shown red once the player goes over the allowed speed.
                 text.color = playerCar.speed <= Gameplay.defaultAllowedMaxSpeed ? Color.white : Color.red;
 
-                if (Gameplay.thiefModeState == Gameplay.ThiefModeState.None)
+                if (Gameplay.thiefModeState == Gameplay.ThiefModeState.Free)
                 {
                     // Blinks while over the limit and not in the post-chase restore; otherwise
                     // stays visible.
@@ -243,7 +243,7 @@ public class HUD : MonoBehaviour
             case Type.GameplayMaxText:
                 text.color = playerCar.speed <= Gameplay.defaultAllowedMaxSpeed ? Color.white : Color.red;
 
-                if (Gameplay.thiefModeState == Gameplay.ThiefModeState.None)
+                if (Gameplay.thiefModeState == Gameplay.ThiefModeState.Free)
                 {
                     if (!Gameplay.restoringAfterChase && Gameplay.isInInfregement)
                     {
@@ -261,7 +261,7 @@ public class HUD : MonoBehaviour
                 break;
 
             case Type.GameplayPoliceCap:
-                if (Gameplay.thiefModeState == Gameplay.ThiefModeState.None)
+                if (Gameplay.thiefModeState == Gameplay.ThiefModeState.Free)
                 {
                     image.enabled = false;
                 }

@@ -1,0 +1,34 @@
+// Stand-in for Photon PUN classic's (v1) PhotonView and [PunRPC] (global namespace), plain: RPCs are recorded, and those meant for everyone also run here.
+using System.Reflection;
+using UnityEngine;
+
+public class PunRPC : System.Attribute
+{
+}
+
+public class PhotonView : MonoBehaviour
+{
+    public bool isMine { get; set; }
+
+    public int viewID { get; set; }
+
+    /// <summary>Records the call; for All/AllBuffered it also calls the [PunRPC] method of that name on this object's behaviours.</summary>
+    public void RPC(string methodName, PhotonTargets target, params object[] parameters)
+    {
+        PhotonNetwork.sentRPCs.Add(new PhotonNetwork.RPCRecord { viewID = viewID, methodName = methodName, target = target, parameters = parameters });
+        if (target != PhotonTargets.All && target != PhotonTargets.AllBuffered)
+        {
+            return;
+        }
+        foreach (MonoBehaviour behaviour in GetComponents<MonoBehaviour>())
+        {
+            foreach (MethodInfo method in behaviour.GetType().GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic))
+            {
+                if (method.Name == methodName && method.IsDefined(typeof(PunRPC), true) && method.GetParameters().Length == parameters.Length)
+                {
+                    method.Invoke(behaviour, parameters);
+                }
+            }
+        }
+    }
+}

@@ -36,10 +36,16 @@ namespace UnityEngine
 
         public Vector3 eulerAngles { get { return rotation.eulerAngles; } set { rotation = Quaternion.Euler(value); } }
 
+        public Vector3 localEulerAngles { get { return localRot.eulerAngles; } set { localRot = Quaternion.Euler(value); } }
+
         /// <summary>Parent scales multiplied together (rotation ignored, as Unity's approximation).</summary>
         public Vector3 lossyScale { get { return parentT != null ? Scale(parentT.lossyScale, localScl) : localScl; } }
 
         public Vector3 forward { get { return rotation * Vector3.forward; } }
+
+        public Vector3 right { get { return rotation * Vector3.right; } }
+
+        public Vector3 up { get { return rotation * Vector3.up; } }
 
         #region Hierarchy
 

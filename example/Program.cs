@@ -1,0 +1,109 @@
+// The example host: it plays Unity's part for the game's scripts. It registers the project's layers,
+// the prefabs and the scene builders (World.cs), loads the first scene, then obeys the commands read
+// from standard input, one a line ('#' starts a comment), and prints what happens.
+using System;
+using System.Globalization;
+using System.Linq;
+using System.Threading;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
+
+public static class Program
+{
+    public static int Main()
+    {
+        Thread.CurrentThread.CurrentCulture = CultureInfo.InvariantCulture;
+        World.Register();
+        SceneManager.LoadScene(World.FirstScene);
+        EngineLoop.Frame();
+        EngineLoop.Frame();
+
+        string line;
+        while ((line = Console.ReadLine()) != null)
+        {
+            line = line.Split('#')[0].Trim();
+            if (line.Length == 0)
+                continue;
+            Console.WriteLine("> " + line);
+            try
+            {
+                if (!Run(line.Split(' ', StringSplitOptions.RemoveEmptyEntries)))
+                    break;
+            }
+            catch (Exception e)
+            {
+                // Unity logs an exception thrown by a handler and goes on.
+                Debug.LogException(e);
+            }
+        }
+        return 0;
+    }
+
+    /// <summary>
+    /// Runs one command; false once the application quits.
+    /// </summary>
+    public static bool Run(string[] a)
+    {
+        switch (a[0])
+        {
+            case "scene":
+                World.OpenScene(a.Skip(1).ToArray());
+                EngineLoop.Frame();
+                EngineLoop.Frame();
+                Console.WriteLine("scene " + SceneManager.GetActiveScene().name);
+                break;
+            case "wait":
+                EngineLoop.Run(float.Parse(a[1]));
+                break;
+            case "drive":
+                World.Drive(float.Parse(a[1]), float.Parse(a[2]), a.Length > 3 ? float.Parse(a[3]) : 0f);
+                break;
+            case "tap":
+                Find(a[1]).GetComponent<Button>().onClick.Invoke();
+                EngineLoop.Frame();
+                break;
+            case "toggle":
+                Find(a[1]).GetComponent<Toggle>().isOn = a[2] == "on";
+                EngineLoop.Frame();
+                break;
+            case "show":
+                Show();
+                break;
+            case "pause":
+                EngineLoop.ApplicationPause(a[1] == "on");
+                EngineLoop.ApplicationFocus(a[1] != "on");
+                break;
+            case "quit":
+                Application.Quit();
+                return false;
+            default:
+                Console.WriteLine("unknown command " + a[0]);
+                break;
+        }
+        return true;
+    }
+
+    static GameObject Find(string name)
+    {
+        GameObject go = GameObject.Find(name);
+        if (go == null)
+            throw new ArgumentException("no active object named " + name);
+        return go;
+    }
+
+    /// <summary>
+    /// Prints the screen: every active Text and Image, the credits and the player's car.
+    /// </summary>
+    public static void Show()
+    {
+        foreach (Text text in UnityEngine.Object.FindObjectsOfType<Text>().Where(t => t.enabled))
+            Console.WriteLine("  {0}: \"{1}\"{2}", text.name, text.text.Replace("\n", " | "), text.color == Color.red ? " (red)" : "");
+        foreach (Image image in UnityEngine.Object.FindObjectsOfType<Image>().Where(i => i.enabled))
+            Console.WriteLine("  {0}: image fill {1:0.00} alpha {2:0.00}", image.name, image.fillAmount, image.color.a);
+        Console.WriteLine("  credits: {0}", PlayerPrefsObject.credits());
+        foreach (Car car in UnityEngine.Object.FindObjectsOfType<Car>())
+            Console.WriteLine("  car {0} ({1}): {2:0.0} m/s at ({3:0.0}, {4:0.0})", car.name, car.mode, car.controller.speed,
+                car.transform.position.x, car.transform.position.z);
+    }
+}

@@ -70,6 +70,11 @@ public static class Program
             case "show":
                 Show();
                 break;
+            case "leave":
+                // The player is taken out of the multiplayer room (the game has no leave button).
+                PhotonNetwork.LeaveRoom();
+                EngineLoop.Frame();
+                break;
             case "pause":
                 EngineLoop.ApplicationPause(a[1] == "on");
                 EngineLoop.ApplicationFocus(a[1] != "on");
@@ -93,7 +98,7 @@ public static class Program
     }
 
     /// <summary>
-    /// Prints the screen: every active Text and Image, the credits and the player's car.
+    /// Prints the screen: every active Text and Image, the credits and the cars (sirens and lights on).
     /// </summary>
     public static void Show()
     {
@@ -103,7 +108,8 @@ public static class Program
             Console.WriteLine("  {0}: image fill {1:0.00} alpha {2:0.00}", image.name, image.fillAmount, image.color.a);
         Console.WriteLine("  credits: {0}", PlayerPrefsObject.credits());
         foreach (Car car in UnityEngine.Object.FindObjectsOfType<Car>())
-            Console.WriteLine("  car {0} ({1}): {2:0.0} m/s at ({3:0.0}, {4:0.0})", car.name, car.mode, car.controller.speed,
-                car.transform.position.x, car.transform.position.z);
+            Console.WriteLine("  car {0} ({1}): {2:0.0} m/s at ({3:0.0}, {4:0.0}){5}{6}", car.name, car.mode, car.controller.speed,
+                car.transform.position.x, car.transform.position.z, car.IsPoliceSirenPlaying() ? ", siren" : "",
+                car.policeLights.Any(l => l.gameObject.activeSelf) ? ", lights" : "");
     }
 }

@@ -87,6 +87,7 @@ public static class World
         panel.userImage = Ui<Image>("UserImage", panel.userPanel);
         panel.userNameText = Ui<Text>("UserName", panel.userPanel);
         panel.noUserImage = Sprite.Create(new Texture2D(1, 1), new Rect(0, 0, 1, 1), Vector2.zero);
+        Go("OneSignal").AddComponent<OneSignalManager>().appId = "onesignal-app";
     }
 
     static void BuildGarage()
@@ -147,6 +148,7 @@ public static class World
         gameplay.creditsAudio = Sound("CreditsSound");
 
         gameplay.radar = Ui<Radar>("Radar", canvas);
+        gameplay.radar.gameObject.AddComponent<Image>();
         gameplay.radar.markerTemplate = Ui<Image>("RadarMarker", gameplay.radar.transform).rectTransform;
         gameplay.radar.markerTemplate.gameObject.SetActive(false);
 
@@ -197,8 +199,9 @@ public static class World
         Hud("ChaseTime", HUD.Type.CurrentChaseElapsedTime);
         Hud("ChaseDistance", HUD.Type.CurrentChaseDistance);
 
-        BoundingTrigger bounds = Go("Bounds").AddComponent<BoundingTrigger>();
-        bounds.gameObject.AddComponent<BoxCollider>().size = new Vector3(600, 100, 600);
+        GameObject boundsObject = Go("Bounds");
+        boundsObject.AddComponent<BoxCollider>().size = new Vector3(600, 100, 600);
+        BoundingTrigger bounds = boundsObject.AddComponent<BoundingTrigger>();
         bounds.onTrigger.AddListener(gameplay.OnBoundingTrigger);
     }
 
@@ -262,8 +265,9 @@ public static class World
 
         root.AddComponent<MapMarker>();
         root.AddComponent<VehicleHealth>();
-        root.AddComponent<VehiclePoliceAI>();
-        root.AddComponent<VehicleThiefAI>();
+        // The AI drivers put the level's grip on the car (Gameplay sets it on them).
+        root.AddComponent<VehiclePoliceAI>().overrideControllerSetup = true;
+        root.AddComponent<VehicleThiefAI>().overrideControllerSetup = true;
         root.AddComponent<VehicleNetworkTestAI>();
         root.AddComponent<PhotonView>();
         root.AddComponent<CarPhotonViewController>();

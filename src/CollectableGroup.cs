@@ -147,6 +147,7 @@ public class CollectableGroup : MonoBehaviour
 			if (ppCollectableGroup.totalItems != items.Count)
 			{
 				ppCollectableGroup.totalItems = items.Count;
+				SavePlayerPrefs();
 			}
 			for (int i = 0; i < items.Count; i++)
 			{

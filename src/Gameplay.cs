@@ -480,6 +480,10 @@ public class Gameplay : MonoBehaviourSingleton<Gameplay>
     {
         if (paused)
             this._SaveMetrics();
+
+        // In a room the car's view controller tells the other players of the pause.
+        if (this.gameMode == AppConst.GameMode.MultiplayerMode && this.playerCar != null)
+            OnPaused(paused);
     }
 
     protected virtual void OnApplicationQuit()

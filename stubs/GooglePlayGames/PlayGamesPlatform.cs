@@ -66,11 +66,14 @@ namespace GooglePlayGames
             return Instance;
         }
 
+        /// <summary>Stand-in extra: whether the player accepts the sign-in (a test sets false: the player cancels it and it fails).</summary>
+        public static bool playerSignsIn = true;
+
         public void Authenticate(Action<bool> callback)
         {
-            localUser.authenticated = true;
-            Logger.d("signed in as " + localUser.id);
-            callback(true);
+            localUser.authenticated = playerSignsIn;
+            Logger.d(playerSignsIn ? "signed in as " + localUser.id : "sign-in cancelled");
+            callback(playerSignsIn);
         }
 
         public bool IsAuthenticated()

@@ -1,4 +1,4 @@
-// Stand-in for Photon PUN classic's (v1) PhotonView and [PunRPC] (global namespace), plain: RPCs are recorded, and those meant for everyone also run here.
+// Stand-in for Photon PUN classic's (v1) PhotonView and [PunRPC] (global namespace), plain: RPCs are recorded and printed with "[Photon] ", and those meant for everyone also run here.
 using System.Reflection;
 using UnityEngine;
 
@@ -16,6 +16,7 @@ public class PhotonView : MonoBehaviour
     public void RPC(string methodName, PhotonTargets target, params object[] parameters)
     {
         PhotonNetwork.sentRPCs.Add(new PhotonNetwork.RPCRecord { viewID = viewID, methodName = methodName, target = target, parameters = parameters });
+        System.Console.Out.WriteLine("[Photon] RPC {0} {1} to {2} ({3})", viewID, methodName, target, string.Join(", ", parameters));
         if (target != PhotonTargets.All && target != PhotonTargets.AllBuffered)
         {
             return;

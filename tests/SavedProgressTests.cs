@@ -1,0 +1,115 @@
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+public class SavedProgressTests : GameTest
+{
+    static void Restart()
+    {
+        PlayerPrefsObject.Reset();
+        PlayerPrefs.Reload();
+    }
+
+    [Fact]
+    public void DrivingSavesTheSettingsAndStatsThatReadBackAfterARestart()
+    {
+        Open("Garage", "Normal");
+        Find<Button>("Select").onClick.Invoke();
+        Open("GameScene", "FreeMode");
+        Find<Toggle>("Mph").isOn = true;
+        Find<Toggle>("SteeringTouchPad").isOn = true;
+        World.Drive(1, 0, 0);
+        Wait(8);
+        Application.Quit();
+
+        Restart();
+        Assert.Equal(1, PlayerPrefsObject.unit());
+        Assert.Equal(VehicleETCInput.SteeringMode.TouchPad, PlayerPrefsObject.steeringMode());
+        Assert.InRange(PlayerPrefsObject.elapsedTime(), 7.9f, 8.1f);
+        Assert.InRange(PlayerPrefsObject.totalDistance(), 50f, 200f);
+        Assert.Equal(1080, PlayerPrefsObject.credits());
+        Assert.Equal("Hatchback", PlayerPrefsObject.selectedCivilCar());
+    }
+
+    [Fact]
+    public void EveryAccessorWritesThroughItsMemoAndReadsItsDefaultWhenNothingIsSaved()
+    {
+        Assert.Equal(1f, PlayerPrefsObject.volume());
+        Assert.True(PlayerPrefsObject.enableFog() && PlayerPrefsObject.enableShadows() && PlayerPrefsObject.enableMipmaps() && PlayerPrefsObject.enableFX());
+        Assert.Equal(float.MaxValue, PlayerPrefsObject.fastestEscape());
+
+        PlayerPrefsObject.volume(0.5f);
+        PlayerPrefsObject.enableFog(false);
+        PlayerPrefsObject.enableShadows(false);
+        PlayerPrefsObject.enableMipmaps(false);
+        PlayerPrefsObject.enableFX(false);
+        PlayerPrefsObject.chaseElapsedTime(1f);
+        PlayerPrefsObject.distanceInChase(2f);
+        PlayerPrefsObject.chaseCount(3);
+        PlayerPrefsObject.numberOfEscapes(4);
+        PlayerPrefsObject.fastestEscape(5f);
+        PlayerPrefsObject.longerChaseTime(6f);
+        PlayerPrefsObject.selectedPoliceCar("PoliceCruiser");
+        PlayerPrefsObject.selectedCar("Sedan");
+        PlayerPrefsObject.policeModeLevel(7);
+        PlayerPrefsObject.credits(-30);
+        Assert.Equal(0, PlayerPrefsObject.credits());
+
+        Restart();
+        Assert.Equal(0.5f, PlayerPrefsObject.volume());
+        Assert.False(PlayerPrefsObject.enableFog() || PlayerPrefsObject.enableShadows() || PlayerPrefsObject.enableMipmaps() || PlayerPrefsObject.enableFX());
+        Assert.Equal(new[] { 1f, 2f, 5f, 6f }, new[] { PlayerPrefsObject.chaseElapsedTime(), PlayerPrefsObject.distanceInChase(), PlayerPrefsObject.fastestEscape(), PlayerPrefsObject.longerChaseTime() });
+        Assert.Equal(new[] { 3, 4, 7, 0 }, new[] { PlayerPrefsObject.chaseCount(), PlayerPrefsObject.numberOfEscapes(), PlayerPrefsObject.policeModeLevel(), PlayerPrefsObject.credits() });
+        Assert.Equal("Sedan/PoliceCruiser", PlayerPrefsObject.selectedCar() + "/" + PlayerPrefsObject.selectedPoliceCar());
+    }
+
+    [Theory]
+    [InlineData(null, true)]
+    [InlineData("0.9", true)]
+    [InlineData("1.2.1", false)]
+    [InlineData("1.0", false)]
+    public void ANewVersionWipesThePrefsUnlessTheSavedVersionIsListed(string saved, bool wiped)
+    {
+        if (saved != null)
+            PlayerPrefs.SetString("version", saved);
+        PlayerPrefs.SetInt("credits", 5);
+        PlayerPrefs.SetInt("sessions", 5);
+
+        Open("Menu");
+
+        Assert.Equal(wiped ? 1000 : 5, PlayerPrefsObject.credits());
+        Assert.Equal(wiped ? 1 : 6, PlayerPrefs.GetInt("sessions"));
+        Assert.Equal("1.0", PlayerPrefs.GetString("version"));
+    }
+
+    [Fact]
+    public void TheRateUsPromptComesEveryTenthCallUntilAnswered()
+    {
+        string shown = "";
+        for (int i = 1; i <= 20; i++)
+            if (PlayerPrefsObject.showRateUs())
+                shown += i + " ";
+        Restart();
+        Assert.False(PlayerPrefsObject.rateUsDone(false));
+        for (int i = 1; i <= 9; i++)
+            if (PlayerPrefsObject.showRateUs())
+                shown += "later" + i + " ";
+        Assert.True(PlayerPrefsObject.rateUsDone(true));
+        for (int i = 1; i <= 20; i++)
+            if (PlayerPrefsObject.showRateUs())
+                shown += "done" + i;
+        Assert.Equal("10 20 later9 ", shown);
+    }
+
+    [Fact]
+    public void TheCreditsTextShowsTheSavedCreditsAndRefreshesAfterAReward()
+    {
+        Open("Garage", "Normal");
+        Assert.Equal("1000.00 cr.", Find<Text>("Credits").text);
+
+        Find<Button>("CreditsVideo").onClick.Invoke();
+        Wait(1);
+
+        Assert.Equal("1100.00 cr.", Find<Text>("Credits").text);
+    }
+}

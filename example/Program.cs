@@ -1,10 +1,14 @@
 // The example host: it plays Unity's part for the game's scripts. It registers the project's layers,
 // the prefabs and the scene builders (World.cs), loads the first scene, then obeys the commands read
-// from standard input, one a line ('#' starts a comment), and prints what happens.
+// from standard input, one a line ('#' at the start of a word starts a comment), and prints what happens.
 using System;
 using System.Globalization;
 using System.Linq;
+using System.Text;
+using System.Text.RegularExpressions;
 using System.Threading;
+using GooglePlayGames;
+using GooglePlayGames.BasicApi.Multiplayer;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
@@ -22,7 +26,8 @@ public static class Program
         string line;
         while ((line = Console.ReadLine()) != null)
         {
-            line = line.Split('#')[0].Trim();
+            // A '#' that starts a word starts a comment (messages hold '#' inside words).
+            line = Regex.Replace(line, @"(^|\s)#.*$", "").Trim();
             if (line.Length == 0)
                 continue;
             Console.WriteLine("> " + line);
@@ -75,6 +80,15 @@ public static class Program
                 PhotonNetwork.LeaveRoom();
                 EngineLoop.Frame();
                 break;
+            case "room":
+                // A Google Play real-time quick game (the game has no button for it).
+                GPSNetwork.CreateQuickGame();
+                EngineLoop.Frame();
+                Console.WriteLine(GPSNetwork.isRoomConnected ? "room connected" : "no room");
+                break;
+            case "receive":
+                Receive(a[1], string.Join(" ", a.Skip(2)));
+                break;
             case "pause":
                 EngineLoop.ApplicationPause(a[1] == "on");
                 EngineLoop.ApplicationFocus(a[1] != "on");
@@ -87,6 +101,22 @@ public static class Program
                 break;
         }
         return true;
+    }
+
+    /// <summary>
+    /// Delivers a message from another participant of the room (who joins it first if needed) and
+    /// prints what the game sends during that frame.
+    /// </summary>
+    static void Receive(string participantId, string message)
+    {
+        LoopbackRealTimeClient room = PlayGamesPlatform.Instance.RealTime;
+        int sent = room.sentMessages.Count;
+        if (!room.GetConnectedParticipants().Exists(p => p.ParticipantId == participantId))
+            room.AddPeer(participantId, participantId);
+        room.Receive(participantId, Encoding.UTF8.GetBytes(message));
+        EngineLoop.Frame();
+        foreach (LoopbackRealTimeClient.SentMessage m in room.sentMessages.Skip(sent))
+            Console.WriteLine("  sent to {0}: {1}", m.participantId ?? "all", Encoding.UTF8.GetString(m.data));
     }
 
     static GameObject Find(string name)

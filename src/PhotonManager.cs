@@ -32,6 +32,17 @@ public class PhotonManager : MonoBehaviour
         }
     }
 
+    /// <summary>
+    /// The room belongs to the game scene: leaving the scene leaves the room, so the next game can join one.
+    /// </summary>
+    protected virtual void OnDestroy()
+    {
+        if (PhotonNetwork.inRoom)
+        {
+            PhotonNetwork.LeaveRoom();
+        }
+    }
+
     protected virtual void OnConnectedToMaster()
     {
         PhotonNetwork.JoinRandomRoom();

@@ -98,6 +98,12 @@ public class MultiplayerTests : GameTest, System.IDisposable
         Car again = Find<Car>("PlayerCar_PoliceCruiser");
         Assert.True(again != car && again.photonView.isMine && PhotonNetwork.inRoom);
         Assert.Null(GameObject.Find("LeftRoomSplash"));
+
+        Open("Menu");
+        Assert.False(PhotonNetwork.inRoom);
+        Open("GameScene", "MultiplayerMode");
+        Wait(0.2f);
+        Assert.True(Find<Car>("PlayerCar_PoliceCruiser").photonView.isMine && PhotonNetwork.inRoom);
     }
 
     [Fact]

@@ -89,7 +89,6 @@ namespace UnityEngine
     public struct RaycastHit
     {
         public Vector3 point { get; set; }
-        public Vector3 normal { get; set; }
         public float distance { get; set; }
         public Collider collider { get; internal set; }
 
@@ -124,62 +123,20 @@ namespace UnityEngine
         public static bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers)
         {
             hitInfo = new RaycastHit();
-            Vector3 o = ray.origin;
-            Vector3 d = ray.direction.normalized;
             float best = maxDistance;
             bool hit = false;
             foreach (Collider c in ActiveColliders())
             {
-                if ((layerMask & (1 << c.gameObject.layer)) == 0)
-                {
-                    continue;
-                }
-                Vector3 center, e;
-                c.GetBox(out center, out e);
-                float tmin = float.NegativeInfinity, tmax = float.PositiveInfinity;
-                int axis = 0;
-                for (int i = 0; i < 3; i++)
-                {
-                    float oi = Axis(o, i), di = Axis(d, i);
-                    float lo = Axis(center, i) - Axis(e, i), hi = Axis(center, i) + Axis(e, i);
-                    if (di == 0f)
-                    {
-                        if (oi < lo || oi > hi)
-                        {
-                            tmax = float.NegativeInfinity;
-                        }
-                        continue;
-                    }
-                    float t1 = System.Math.Min((lo - oi) / di, (hi - oi) / di);
-                    float t2 = System.Math.Max((lo - oi) / di, (hi - oi) / di);
-                    if (t1 > tmin)
-                    {
-                        tmin = t1;
-                        axis = i;
-                    }
-                    tmax = System.Math.Min(tmax, t2);
-                }
+                float distance;
                 // A ray that starts inside a box does not hit it, as in Unity.
-                if (tmin <= tmax && tmin >= 0f && tmin <= best)
+                if ((layerMask & (1 << c.gameObject.layer)) != 0 && c.bounds.IntersectRay(ray, out distance) && distance >= 0f && distance <= best)
                 {
-                    float sign = Axis(d, axis) > 0f ? -1f : 1f;
-                    best = tmin;
+                    best = distance;
                     hit = true;
-                    hitInfo = new RaycastHit
-                    {
-                        point = o + d * tmin,
-                        normal = new Vector3(axis == 0 ? sign : 0f, axis == 1 ? sign : 0f, axis == 2 ? sign : 0f),
-                        distance = tmin,
-                        collider = c
-                    };
+                    hitInfo = new RaycastHit { point = ray.GetPoint(distance), distance = distance, collider = c };
                 }
             }
             return hit;
-        }
-
-        private static float Axis(Vector3 v, int i)
-        {
-            return i == 0 ? v.x : i == 1 ? v.y : v.z;
         }
 
         /// <summary>Enabled colliders on active objects of loaded scenes.</summary>

@@ -44,8 +44,7 @@ public class CatalogueTests : GameTest
         Assert.Equal("PoliceInterceptor", GameSettings.GetSelectedPoliceCarPrefab().name);
 
         GameSettings.UnlockCar("sedan");
-        EngineLoop.Reset();
-        PlayerPrefs.Reload();
+        Restart();
 
         Assert.Equal(Car.GameState.Unlocked, GameSettings.GetCarSetting("Sedan").currentState);
         Assert.Equal("Coupe", GameSettings.GetNextLockCarSettings(true, false, 0).name);

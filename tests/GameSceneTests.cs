@@ -99,9 +99,7 @@ public class GameSceneTests : GameTest
         Assert.True(Find<AudioSource>("GoldCoins").isPlaying);
 
         World.Drive(0, 0, 0);
-        EngineLoop.Reset();
-        PlayerPrefs.Reload();
-        PlayerPrefsObject.Reset();
+        Restart();
         Open("GameScene", "FreeMode");
         Assert.Null(GameObject.Find("GoldCoins"));
         Assert.NotNull(GameObject.Find("SilverCoins_0"));

@@ -24,16 +24,25 @@ public abstract class GameTest
     protected GameTest()
     {
         Thread.CurrentThread.CurrentCulture = CultureInfo.InvariantCulture;
-        EngineLoop.Reset();
+        Restart();
         PlayerPrefs.DeleteAll();
-        PlayerPrefsObject.Reset();
-        typeof(Bootstrapper).GetField("initializedOnce", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, false);
         Application.version = "1.0";
         ETCInput.SetAxis("Throttle", 0);
         ETCInput.SetAxis("Brake", 0);
         ETCInput.SetAxis("Steering", 0);
         ETCInput.SetAxis("TouchPad", 0);
         GoogleAnalyticsV4.hits.Clear();
+    }
+
+    /// <summary>
+    /// A restart of the app: the world emptied, the prefs read again from their file, a new launch.
+    /// </summary>
+    protected static void Restart()
+    {
+        EngineLoop.Reset();
+        PlayerPrefs.Reload();
+        PlayerPrefsObject.Reset();
+        typeof(Bootstrapper).GetField("initializedOnce", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, false);
     }
 
     /// <summary>

@@ -43,9 +43,7 @@ public class GarageTests : GameTest
         Tap("Select");
         Assert.Equal("Menu", SceneManager.GetActiveScene().name);
 
-        EngineLoop.Reset();
-        PlayerPrefs.Reload();
-        PlayerPrefsObject.Reset();
+        Restart();
         Assert.Equal(0, PlayerPrefsObject.credits());
         Assert.Equal("Sedan", PlayerPrefsObject.selectedCar());
         Assert.Equal("Sedan", PlayerPrefsObject.selectedCivilCar());

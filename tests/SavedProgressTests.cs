@@ -4,12 +4,6 @@ using Xunit;
 
 public class SavedProgressTests : GameTest
 {
-    static void Restart()
-    {
-        PlayerPrefsObject.Reset();
-        PlayerPrefs.Reload();
-    }
-
     [Fact]
     public void DrivingSavesTheSettingsAndStatsThatReadBackAfterARestart()
     {

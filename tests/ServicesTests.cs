@@ -1,5 +1,4 @@
 using System.Linq;
-using System.Reflection;
 using GoogleMobileAds.Api;
 using GooglePlayGames;
 using GooglePlayGames.BasicApi;
@@ -34,9 +33,7 @@ public class ServicesTests : GameTest
 
     static void Relaunch()
     {
-        EngineLoop.Reset();
-        PlayerPrefsObject.Reset();
-        typeof(Bootstrapper).GetField("initializedOnce", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, false);
+        Restart();
         PlayGamesPlatform.InitializeInstance(new PlayGamesClientConfiguration.Builder().Build());
         Open("Menu");
     }

@@ -132,6 +132,7 @@ public class Gameplay : MonoBehaviourSingleton<Gameplay>
     protected float lastSpawnedPoliceTime;
     protected float restorePoliceTimeout;
     protected bool _restoringAfterChase;
+    protected Coroutine restorePoliceCoroutine;
     protected GameObject aiCarsContainer;
     protected List<Car> policeCars;
     protected float testTimeout;
@@ -1248,6 +1249,11 @@ public class Gameplay : MonoBehaviourSingleton<Gameplay>
         // early.
         this.timeToReachAllowedMaxSpeedTimeout = float.MaxValue;
 		this.timeToEscapeTimeout = 0;
+        // The nearest car of the previous chase is forgotten, so this chase mutes all but its own.
+        this.lastClosestPolice = null;
+        // A reattachment still pending from the previous chase would end this one's quiet period early.
+        if (this.restorePoliceCoroutine != null)
+            this.StopCoroutine (this.restorePoliceCoroutine);
 		
         foreach (Car policeCar in this.policeCars)
         {
@@ -1316,7 +1322,7 @@ public class Gameplay : MonoBehaviourSingleton<Gameplay>
         
 
         // Custom
-        MonoBehaviourHelper.SetTimeout (this, () => {
+        this.restorePoliceCoroutine = MonoBehaviourHelper.SetTimeout (this, () => {
             // Turn Collision on
             // - all police cars
             foreach (Car policeCar in this.policeCars)
@@ -1855,6 +1861,9 @@ public class Gameplay : MonoBehaviourSingleton<Gameplay>
             // Return the car to the initial position
             car.transform.position = Vector3.zero + (Vector3.up * 1.5f);
             car.transform.rotation = Quaternion.identity; // no rotation
+            // The jump back is not driven distance.
+            if (car == this.playerCar)
+                this.lastPosition = car.transform.position;
         
             GAManager.LogEvent ("Game", "BoundingTrigger Triggered", string.Format ("Type={0}, {1}", type.ToString(), car.mode.ToString ()));
         }

@@ -174,6 +174,7 @@ public class ChaseTests : GameTest
         Assert.Equal(Gameplay.ThiefModeState.Free, Gameplay.thiefModeState);
         Wait(1);
         Assert.Equal(Gameplay.ThiefModeState.Chase, Gameplay.thiefModeState);
+        Assert.Single(police, c => c.IsPoliceSirenPlaying());
 
         World.Drive(0, 0, 0);
         Put(G.playerCar, 250, -250);
@@ -185,6 +186,19 @@ public class ChaseTests : GameTest
         Assert.False(G.escapingPanel.gameObject.activeSelf);
         Wait(1);
         Assert.True(G.escapingPanel.gameObject.activeSelf);
+
+        // a chase soon after the escape, caught: a bump within restorePoliceTime of its end starts nothing
+        World.Drive(1, 0, 0);
+        Put(G.playerCar, p.x + 10, p.z - 40, Vector3.forward * 25);
+        Wait(2.5f);
+        Assert.Equal(Gameplay.ThiefModeState.Chase, Gameplay.thiefModeState);
+        World.Drive(0, 0, 0);
+        Put(G.playerCar, p.x, p.z + 5);
+        Wait(4);
+        Assert.True(G.catchingSplashScreen.gameObject.activeSelf);
+        Wait(16);
+        Put(G.playerCar, p.x, p.z);
+        Assert.Equal(Gameplay.ThiefModeState.Free, Gameplay.thiefModeState);
     }
 
     [Fact]

@@ -63,7 +63,9 @@ public class GameSceneTests : GameTest
         Assert.InRange(PlayerPrefs.GetFloat("elapsedTime"), 5f, 5.2f);
 
         Teleport(300);
+        float driven = Gameplay.totalDistance;
         Wait(0.5f);
+        Assert.InRange(Gameplay.totalDistance - driven, 0f, 5f);
         Assert.Equal(0f, car.transform.position.x);
         Assert.InRange(car.transform.position.z, 0f, 5f);
         Application.Quit();

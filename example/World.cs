@@ -117,9 +117,10 @@ public static class World
         unlockPanel.giftHint = Label("GiftHint", unlockPanel.transform, "Watch a video to win the next car").gameObject;
         garage.unlockPanel = unlockPanel;
 
-        garage.creditsRewardedVideoButton = VideoButton("CreditsVideo", garage.OnRewardedVideoButtonEvent);
-        garage.giftRewardedVideoButton = VideoButton("GiftVideo", garage.OnGiftRewardedVideoButtonEvent);
-        garage.removeAdsRewardedVideoButton = VideoButton("RemoveAdsVideo", garage.OnRemoveAdsRewardedVideoButtonEvent);
+        garage.creditsRewardedVideoButton = VideoButton("CreditsVideo", canvas, garage.OnRewardedVideoButtonEvent);
+        garage.giftRewardedVideoButton = VideoButton("GiftVideo", unlockPanel.transform, garage.OnGiftRewardedVideoButtonEvent);
+        unlockPanel.giftVideoButton = garage.giftRewardedVideoButton.gameObject;
+        garage.removeAdsRewardedVideoButton = VideoButton("RemoveAdsVideo", canvas, garage.OnRemoveAdsRewardedVideoButtonEvent);
     }
 
     static void BuildGameScene()
@@ -177,10 +178,12 @@ public static class World
         gameplay.connectionLoadingPanel = Ui<ConnectionLoadingPanel>("Connecting", canvas);
         Label("ConnectingText", gameplay.connectionLoadingPanel.transform, "Connecting...");
 
-        Tgl("Kmh", gameplay.KmhUnitToggle);
-        Tgl("Mph", gameplay.MPHUnitToggle);
-        Tgl("SteeringJoystick", isOn => gameplay.SetSteeringMode(0));
-        Tgl("SteeringTouchPad", isOn => gameplay.SetSteeringMode(1));
+        ToggleGroup units = Go("UnitToggles").AddComponent<ToggleGroup>();
+        Tgl("Kmh", units, gameplay.KmhUnitToggle);
+        Tgl("Mph", units, gameplay.MPHUnitToggle);
+        ToggleGroup steering = Go("SteeringToggles").AddComponent<ToggleGroup>();
+        Tgl("SteeringJoystick", steering, isOn => gameplay.SetSteeringMode(0));
+        Tgl("SteeringTouchPad", steering, isOn => gameplay.SetSteeringMode(1));
         Btn("NetworkTest", canvas, gameplay.SwitchTestNetwork);
 
         Hud("Speed", HUD.Type.Speed);
@@ -325,21 +328,32 @@ public static class World
         return button;
     }
 
-    static void Tgl(string name, UnityAction<bool> onValueChanged)
+    static void Tgl(string name, ToggleGroup group, UnityAction<bool> onValueChanged)
     {
-        Ui<Toggle>(name, canvas).onValueChanged.AddListener(onValueChanged);
+        Toggle toggle = Ui<Toggle>(name, canvas);
+        toggle.group = group;
+        toggle.onValueChanged.AddListener(onValueChanged);
     }
 
     static AudioSource Sound(string name)
     {
         AudioSource audio = Go(name).AddComponent<AudioSource>();
         audio.playOnAwake = false;
+        audio.clip = BlankClip();
         return audio;
     }
 
-    static RewardedVideoButton VideoButton(string name, UnityAction<RewardedVideoButton, bool> handler)
+    /// <summary>
+    /// The missing sound art: a blank half-second clip, so a played sound ends.
+    /// </summary>
+    static AudioClip BlankClip()
     {
-        RewardedVideoButton button = Ui<RewardedVideoButton>(name, canvas);
+        return new AudioClip { length = 0.5f };
+    }
+
+    static RewardedVideoButton VideoButton(string name, Transform parent, UnityAction<RewardedVideoButton, bool> handler)
+    {
+        RewardedVideoButton button = Ui<RewardedVideoButton>(name, parent);
         button.gameObject.AddComponent<Text>().text = "[" + name + "]";
         button.onRewardedVideo.AddListener(handler);
         return button;
@@ -382,7 +396,9 @@ public static class World
     static CollectableGroup Coins(string name, CollectableGroup.CollectableGroupId id, UnityAction<CollectableGroup, CollectableItem> onPickUp, params float[] zs)
     {
         GameObject go = Go(name);
-        go.AddComponent<AudioSource>().playOnAwake = false;
+        AudioSource audio = go.AddComponent<AudioSource>();
+        audio.playOnAwake = false;
+        audio.clip = BlankClip();
         for (int i = 0; i < zs.Length; i++)
         {
             GameObject coin = Go(name + "_" + i, go.transform, 0, zs[i]);

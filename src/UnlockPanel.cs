@@ -3,7 +3,8 @@ using UnityEngine.UI;
 
 /// <summary>
 /// The garage's lock panel: the price of the car on display with either an unlock button (the
-/// player can afford it) or a locked icon and, when asked, a hint towards the gift car.
+/// player can afford it) or a locked icon and, when asked, a hint towards the gift car; on the gift
+/// car itself, the gift video button.
 /// </summary>
 public class UnlockPanel : MonoBehaviour
 {
@@ -12,6 +13,7 @@ public class UnlockPanel : MonoBehaviour
     public Text priceText;
     public GameObject lockedIcon;
     public GameObject giftHint;
+    public GameObject giftVideoButton;
     #endregion
 
     #region Methods
@@ -29,7 +31,8 @@ public class UnlockPanel : MonoBehaviour
     }
 
     /// <summary>
-    /// Not affordable: the price as locked, no unlock button, the gift hint only if showGiftButton.
+    /// Not affordable: the price as locked, no unlock button, the gift hint only if showGiftButton,
+    /// else (the car on display is the gift car) the gift video button.
     /// </summary>
     public virtual void ShowLockedMode(int price, bool showGiftButton)
     {
@@ -44,6 +47,7 @@ public class UnlockPanel : MonoBehaviour
         lockedIcon.SetActive(locked);
         unlockButton.gameObject.SetActive(!locked);
         giftHint.SetActive(showGiftButton);
+        giftVideoButton.SetActive(locked && !showGiftButton);
     }
     #endregion
 }

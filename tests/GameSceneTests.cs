@@ -98,7 +98,7 @@ public class GameSceneTests : GameTest
         Wait(5);
         Assert.Equal("1060.00 cr.", Text("Credits"));
         Assert.Equal("Gold coin +20 cr.", Text("CreditsInfo"));
-        Assert.True(Find<AudioSource>("GoldCoins").isPlaying);
+        Assert.Equal(0.5f, Find<AudioSource>("GoldCoins").pitch);
 
         World.Drive(0, 0, 0);
         Restart();
@@ -182,10 +182,14 @@ public class GameSceneTests : GameTest
         Assert.Equal("mph", Text("SpeedUnit"));
         Assert.Equal("50", Text("SpeedLimit"));
 
+        Find<Toggle>("Mph").isOn = true;
         Find<Toggle>("Kmh").isOn = true;
         EngineLoop.Frame();
         Assert.Equal("km/h", Text("SpeedUnit"));
         Assert.Equal("80", Text("SpeedLimit"));
         Assert.Equal(0, PlayerPrefsObject.unit());
+        Find<Toggle>("Mph").isOn = true;
+        EngineLoop.Frame();
+        Assert.Equal("mph", Text("SpeedUnit"));
     }
 }

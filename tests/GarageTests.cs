@@ -69,6 +69,8 @@ public class GarageTests : GameTest
     public void TheGiftCarIsTheNextOutOfReachCarOfTheModeAndItsVideoUnlocksIt()
     {
         Open("Garage", "Normal");
+        Browse("Left");
+        Assert.Null(GameObject.Find("GiftVideo"));
         Assert.Equal("Sedan", Browse("Gift"));
         Tap("GiftVideo");
         Assert.Equal(Car.GameState.Unlocked, GameSettings.GetCarSetting("Sedan").currentState);

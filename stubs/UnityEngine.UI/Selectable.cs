@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.UI's Selectable, Button, Toggle and Scrollbar (Unity UI), plain: their state
+// Stand-in for UnityEngine.UI's Selectable, Button, Toggle, ToggleGroup and Scrollbar (Unity UI), plain: their state
 // and events; the host "taps" with onClick.Invoke() or sets Toggle.isOn.
 using System;
 using UnityEngine.Events;
@@ -31,8 +31,9 @@ namespace UnityEngine.UI
         private bool m_IsOn;
 
         public ToggleEvent onValueChanged = new ToggleEvent();
+        public ToggleGroup group;
 
-        /// <summary>Setting a new value raises onValueChanged with it.</summary>
+        /// <summary>Setting a new value raises onValueChanged with it; turning on first turns the group's others off.</summary>
         public bool isOn
         {
             get
@@ -44,8 +45,23 @@ namespace UnityEngine.UI
                 if (m_IsOn != value)
                 {
                     m_IsOn = value;
+                    if (value && group != null)
+                        group.NotifyToggleOn(this);
                     onValueChanged.Invoke(value);
                 }
+            }
+        }
+    }
+
+    /// <summary>Toggles whose group it is: one on turns the others off.</summary>
+    public class ToggleGroup : UIBehaviour
+    {
+        public void NotifyToggleOn(Toggle toggle)
+        {
+            foreach (Toggle other in FindObjectsOfType<Toggle>())
+            {
+                if (other.group == this && other != toggle)
+                    other.isOn = false;
             }
         }
     }

@@ -89,6 +89,9 @@ public static class Program
             case "receive":
                 Receive(a[1], string.Join(" ", a.Skip(2)));
                 break;
+            case "peer":
+                Peer(a[1], a.Length > 2 && a[2] == "on");
+                break;
             case "pause":
                 EngineLoop.ApplicationPause(a[1] == "on");
                 EngineLoop.ApplicationFocus(a[1] != "on");
@@ -117,6 +120,21 @@ public static class Program
         EngineLoop.Frame();
         foreach (LoopbackRealTimeClient.SentMessage m in room.sentMessages.Skip(sent))
             Console.WriteLine("  sent to {0}: {1}", m.participantId ?? "all", Encoding.UTF8.GetString(m.data));
+    }
+
+    static PhotonView peerView;
+
+    /// <summary>
+    /// Another player of the Photon room: joins with that car (peer &lt;CarName&gt;), or that car
+    /// sends its siren or pause RPC (peer siren|pause on|off), as the server would relay them.
+    /// </summary>
+    static void Peer(string what, bool on)
+    {
+        if (what == "siren" || what == "pause")
+            peerView.ReceiveRPC(what == "siren" ? "RemoteTogglePoliceSiren" : "RemotePaused", on);
+        else
+            peerView = PhotonNetwork.InstantiateForOtherPlayer(GameSettings.GetCarResourcePath(what), new Vector3(6, 0.4f, -150), Quaternion.identity).GetComponent<PhotonView>();
+        EngineLoop.Frame();
     }
 
     static GameObject Find(string name)

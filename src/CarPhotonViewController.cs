@@ -2,7 +2,7 @@ using UnityEngine;
 
 /// <summary>
 /// Sits on each car beside its PhotonView. The owner's copy sends siren and pause changes to the
-/// other copies of the car by RPC.
+/// other copies of the car by RPC; a copy that another player instantiated is set up as a remote car.
 /// </summary>
 public class CarPhotonViewController : MonoBehaviour
 {
@@ -10,15 +10,23 @@ public class CarPhotonViewController : MonoBehaviour
 
     public PhotonView photonView { get; private set; }
 
-    /// <summary>
-    /// On a remote copy: whether the car's owner has the game paused.
-    /// </summary>
-    protected bool ownerPaused;
-
     protected virtual void Awake()
     {
         car = GetComponent<Car>();
         photonView = GetComponent<PhotonView>();
+    }
+
+    /// <summary>
+    /// PUN sends this when the car is instantiated; another player's car arrives here not mine. Its
+    /// setting is looked up with the prefab name, as Car.InstantiateNetworkCar does for the owner.
+    /// </summary>
+    protected virtual void OnPhotonInstantiate(PhotonMessageInfo info)
+    {
+        if (!photonView.isMine)
+        {
+            car.RemoveCloneInName();
+            Car.InitializeCar(ref car, car.name, Car.Mode.Remote);
+        }
     }
 
     public virtual void TogglePoliceSiren(bool on)
@@ -43,7 +51,6 @@ public class CarPhotonViewController : MonoBehaviour
     [PunRPC]
     protected virtual void RemotePaused(bool paused)
     {
-        ownerPaused = paused;
         Debug.Log(string.Format("{0}: owner {1}", name, paused ? "paused" : "resumed"));
     }
 }

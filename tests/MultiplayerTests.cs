@@ -75,10 +75,10 @@ public class MultiplayerTests : GameTest, System.IDisposable
         EngineLoop.ApplicationPause(false);
         Assert.Equal(new[] { "RemoteTogglePoliceSiren Others True", "RemotePaused Others True", "RemotePaused Others False" },
             PhotonNetwork.sentRPCs.Select(r => r.methodName + " " + r.target + " " + r.parameters[0]));
-        Car remote = Car.InstantiateCar(GameSettings.GetCarPrefab("PoliceCruiser"), Car.Mode.Remote, Vector3.zero, Quaternion.identity);
-        remote.photonView.RPC("RemoteTogglePoliceSiren", PhotonTargets.All, true);
-        Assert.True(remote.IsPoliceSirenPlaying());
-        Assert.Equal(4, PhotonNetwork.sentRPCs.Count);
+        Car remote = PhotonNetwork.InstantiateForOtherPlayer(GameSettings.GetCarResourcePath("PoliceCruiser"), Vector3.zero, Quaternion.identity).GetComponent<Car>();
+        remote.photonView.ReceiveRPC("RemoteTogglePoliceSiren", true);
+        Assert.True(remote.mode == Car.Mode.Remote && remote.IsPoliceSirenPlaying());
+        Assert.Equal(3, PhotonNetwork.sentRPCs.Count);
 
         Tap("NetworkTest");
         Wait(2);
@@ -133,6 +133,9 @@ public class MultiplayerTests : GameTest, System.IDisposable
         GPSNetwork.onJoinedRoom += () => joined = true;
         GPSNetwork.onLeftRoom += () => left = true;
         GPSNetwork.onNetworkViewInstantiated += nv => remote = nv;
+        GPSManager.Init();
+        GPSNetwork.CreateQuickGame();
+        Assert.False(joined || GPSNetwork.isRoomConnected);
         Room();
         Assert.True(joined && GPSNetwork.isRoomConnected);
         GameObject mine = GPSNetwork.Instantiate("Net/Box", new Vector3(1, 2, 3), Quaternion.identity, "blue");

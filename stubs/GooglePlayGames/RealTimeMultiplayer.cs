@@ -1,4 +1,4 @@
-// Stand-in for the Google Play Games plugin's (0.9.x) real-time multiplayer API (BasicApi.Multiplayer), plain: the client is a loopback room the host can add peers and messages to.
+// Stand-in for the Google Play Games plugin's (0.9.x) real-time multiplayer API (BasicApi.Multiplayer), plain: the client is a loopback room, joined only when signed in, that the host can add peers and messages to.
 using System.Collections.Generic;
 
 namespace GooglePlayGames.BasicApi.Multiplayer
@@ -107,17 +107,18 @@ namespace GooglePlayGames.BasicApi.Multiplayer
         /// <summary>Takes the oldest pending invitation, if any, and joins its room.</summary>
         public void AcceptFromInbox(RealTimeMultiplayerListener listener)
         {
-            if (invitations.Count > 0)
+            if (Connect(listener) && invitations.Count > 0)
             {
                 invitations.RemoveAt(0);
             }
-            Connect(listener);
         }
 
         public void AcceptInvitation(string invitationId, RealTimeMultiplayerListener listener)
         {
-            DeclineInvitation(invitationId);
-            Connect(listener);
+            if (Connect(listener))
+            {
+                DeclineInvitation(invitationId);
+            }
         }
 
         public void DeclineInvitation(string invitationId)
@@ -206,8 +207,14 @@ namespace GooglePlayGames.BasicApi.Multiplayer
             }
         }
 
-        private void Connect(RealTimeMultiplayerListener listener)
+        /// <summary>Only a signed-in player joins; otherwise the room fails.</summary>
+        private bool Connect(RealTimeMultiplayerListener listener)
         {
+            if (!PlayGamesPlatform.Instance.IsAuthenticated())
+            {
+                listener.OnRoomConnected(false);
+                return false;
+            }
             this.listener = listener;
             participants.Clear();
             self.IsConnectedToRoom = true;
@@ -215,6 +222,7 @@ namespace GooglePlayGames.BasicApi.Multiplayer
             listener.OnRoomSetupProgress(100f);
             connected = true;
             listener.OnRoomConnected(true);
+            return true;
         }
     }
 }

@@ -1,4 +1,4 @@
-// Stand-in for Photon PUN classic's (v1) PhotonNetwork (global namespace), plain: connecting and creating a room succeed at once as the only player; the callbacks come on the next frame as Unity messages to every behaviour.
+// Stand-in for Photon PUN classic's (v1) PhotonNetwork (global namespace), plain: connecting and creating a room succeed as the only player, with the callbacks on the next frame as Unity messages to every behaviour; the host can bring in another player's network object.
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
@@ -99,12 +99,25 @@ public static class PhotonNetwork
     /// <summary>Makes the object from its resource path; its views are this player's.</summary>
     public static GameObject Instantiate(string prefabName, Vector3 position, Quaternion rotation, byte group)
     {
+        return Instantiate(prefabName, position, rotation, true);
+    }
+
+    /// <summary>Stand-in extra: another player of the room instantiated this object, and the server relays it here: its views are not mine.</summary>
+    public static GameObject InstantiateForOtherPlayer(string prefabName, Vector3 position, Quaternion rotation)
+    {
+        return Instantiate(prefabName, position, rotation, false);
+    }
+
+    /// <summary>Each view gets its own id; the object's behaviours then get OnPhotonInstantiate.</summary>
+    private static GameObject Instantiate(string prefabName, Vector3 position, Quaternion rotation, bool isMine)
+    {
         GameObject obj = (GameObject)GameObject.Instantiate(Resources.Load(prefabName), position, rotation);
         foreach (PhotonView view in obj.GetComponentsInChildren<PhotonView>())
         {
-            view.isMine = true;
+            view.isMine = isMine;
             view.viewID = ++lastViewID;
         }
+        EngineLoop.SendToObject(obj, "OnPhotonInstantiate", new PhotonMessageInfo());
         return obj;
     }
 
@@ -124,6 +137,11 @@ public static class PhotonNetwork
         yield return null;
         EngineLoop.SendMessageToAll(methodName, args);
     }
+}
+
+/// <summary>What OnPhotonInstantiate is sent with.</summary>
+public struct PhotonMessageInfo
+{
 }
 
 /// <summary>Hidden object that runs the callbacks on the frame loop.</summary>

@@ -42,6 +42,7 @@ public class GAManager : MonoBehaviour, ISerializationCallbackReceiver
 
 	protected virtual void Awake()
 	{
+		ga = GetComponent<GoogleAnalyticsV4>();
 		if (!initialized)
 		{
 			DontDestroyOnLoad(this);

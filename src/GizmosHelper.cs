@@ -34,12 +34,24 @@ public class GizmosHelper
         DrawArrowCap(end - direction * 0.5f, direction, capSize);
     }
 
+    /// <summary>
+    /// A head of four lines from its tip, capSize / 2 ahead of position, back to the corners of its
+    /// base, capSize wide, capSize / 2 behind position.
+    /// </summary>
     public static void DrawArrowCap(Vector3 position, Vector3 direction, float capSize)
     {
+        Quaternion rotation = RotateTo(direction);
+        Vector3 tip = position + rotation * Vector3.forward * (capSize * 0.5f);
+        foreach (Vector3 side in new Vector3[] { Vector3.left, Vector3.right, Vector3.up, Vector3.down })
+        {
+            Gizmos.DrawLine(tip, position + rotation * (side - Vector3.forward) * (capSize * 0.5f));
+        }
     }
 
     public static void DrawCircle(Vector3 center, Vector3 normal, float radius)
     {
+        // A whole arc, from a direction at right angles to the normal.
+        DrawArc(center, normal, RotateTo(normal) * Vector3.right, 360f, radius, true);
     }
 
     public static void DrawCircle(Vector3 center, float radius)
@@ -50,6 +62,9 @@ public class GizmosHelper
 
     public static void DrawLabel(Vector3 position, string text)
     {
+#if UNITY_EDITOR
+        UnityEditor.Handles.Label(position, text);
+#endif
     }
 
     public static void DrawLine(Vector3 start, Vector3 end)
@@ -64,8 +79,23 @@ public class GizmosHelper
         DrawLine(center, center + Vector3.up * lineHeight);
     }
 
+    /// <summary>
+    /// Short segments around the normal, from "from" over angle degrees. Gizmos cannot fill, so a
+    /// solid arc (wire false) also gets lines from the center to the arc's points.
+    /// </summary>
     public static void DrawArc(Vector3 center, Vector3 normal, Vector3 from, float angle, float radius, bool wire)
     {
+        const int segments = 36;
+        Vector3 last = center + from.normalized * radius;
+        for (int i = 0; i <= segments; i++)
+        {
+            Vector3 point = center + Quaternion.AngleAxis(angle * i / segments, normal) * from.normalized * radius;
+            if (i > 0)
+                Gizmos.DrawLine(last, point);
+            if (!wire)
+                Gizmos.DrawLine(center, point);
+            last = point;
+        }
     }
 
     /// <summary>

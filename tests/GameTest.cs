@@ -17,13 +17,12 @@ public abstract class GameTest
     static GameTest()
     {
         Environment.SetEnvironmentVariable("PLAYERPREFS_DIR", Path.Combine(Path.GetTempPath(), "game-tests-" + Environment.ProcessId));
-        Thread.CurrentThread.CurrentCulture = CultureInfo.InvariantCulture;
-        World.Register();
     }
 
     protected GameTest()
     {
         Thread.CurrentThread.CurrentCulture = CultureInfo.InvariantCulture;
+        World.Register();
         Restart();
         PlayerPrefs.DeleteAll();
         Application.version = "1.0";

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 using FluffyUnderware.Curvy;
 using I2.Loc;
 using UnityEngine;
@@ -62,6 +63,8 @@ public class HelpersTests : GameTest
         Gizmos.lines.Clear();
         GizmosHelper.DrawArrow(Vector3.zero, Vector3.forward, 3, 1);
         Assert.Equal(new Vector3(0, 0, 3), Gizmos.lines[0].to);
+        Assert.Equal(new[] { new Vector3(-0.5f, 0, 2), new Vector3(0.5f, 0, 2), new Vector3(0, 0.5f, 2), new Vector3(0, -0.5f, 2) },
+            Gizmos.lines.Skip(1).Where(l => l.from == new Vector3(0, 0, 3)).Select(l => l.to));
         GUI.drawn.Clear();
         GUIHelper.Label("fps", Color.green);
         Assert.True(GUIHelper.GetLabelDefaultStyle().normal.textColor == Color.red && GUI.drawn[0].style.normal.textColor == Color.green);

@@ -268,6 +268,7 @@ public class ServicesTests : GameTest
     [Fact]
     public void TransactionsAndItemsAreSentAndDisableReportMutesEveryReport()
     {
+        Resources.RegisterPrefab("Core/GAManager", () => null); // GAManager makes its own
         GAManager.LogTransaction("t1", "store", 0.99f);
         GAManager.LogItem("t1", "Credits", "credits_pack", "credits", 0.99f, 2);
         GAManager.instance.disableReport = true;

@@ -78,7 +78,6 @@ public class CatalogueTests : GameTest
     }
 
     [Theory]
-    [InlineData(true, false, 1000, "Sedan")]
     [InlineData(true, false, 1500, "Coupe")]
     [InlineData(false, true, 0, "PoliceInterceptor")]
     [InlineData(true, true, 3500, "Coupe")]

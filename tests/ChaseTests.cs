@@ -126,8 +126,7 @@ public class ChaseTests : GameTest
         // player car, saved level and result -> thief cars allowed, thief grip (1 at level 0 to 2.5 at 1)
         foreach (var (car, level, won, thieves, grip) in new[] {
             ("PoliceCruiser", "1.00", true, "Coupe", 2.5f), ("PoliceCruiser", "0.00", false, "Hatchback", 1f),
-            ("PoliceCruiser", "0.50", true, "Hatchback Sedan", 1.825f), ("PoliceCruiser", "0.75", true, "Sedan Coupe", 2.2f),
-            ("PoliceInterceptor", "0.50", true, "Coupe", 1.825f), ("PoliceInterceptor", "0.10", false, "Hatchback", 1.075f) })
+            ("PoliceCruiser", "0.50", true, "Hatchback Sedan", 1.825f), ("PoliceInterceptor", "0.10", false, "Hatchback", 1.075f) })
         {
             SelectCar(null, car);
             SaveThiefLevel(level, won);

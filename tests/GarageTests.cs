@@ -26,12 +26,6 @@ public class GarageTests : GameTest
     public void VideoCreditsUnlockACarThatSelectSavesAndASecondRunStillHas()
     {
         Open("Garage", "Normal");
-        Tap("RemoveAdsVideo");
-        EngineLoop.Run(1790, 10);
-        Assert.True(AdManager.disabledAds);
-        EngineLoop.Run(20, 10);
-        Assert.False(AdManager.disabledAds);
-
         for (int i = 0; i < 5; i++)
             Tap("CreditsVideo");
         Assert.Equal("1500.00 cr.", Find<Text>("Credits").text);

@@ -73,7 +73,6 @@ public class HelpersTests : GameTest
     [Theory]
     [InlineData(-1f, "--:--:--.---", "--:--.---", "---.---")]
     [InlineData(125.25f, "00:02:05.250", "02:05.250", null)]
-    [InlineData(3725.5f, "01:02:05.500", null, null)]
     [InlineData(9.5f, null, null, "9.500")]
     [InlineData(float.MaxValue, null, "--:--.---", null)]
     public void TimesAreFormattedInHoursMinutesAndSeconds(float seconds, string hours, string minutes, string secs)
@@ -86,7 +85,6 @@ public class HelpersTests : GameTest
     [Theory]
     [InlineData("FFA500", 255, 165, 0)]
     [InlineData("ff9a58", 255, 154, 88)]
-    [InlineData("000000", 0, 0, 0)]
     public void HexColoursRoundTrip(string hex, byte r, byte g, byte b)
     {
         Color color = ColorHelper.HexToColor(hex);

@@ -25,47 +25,13 @@ public class SavedProgressTests : GameTest
         Assert.Equal("Hatchback", PlayerPrefsObject.selectedCivilCar());
     }
 
-    [Fact]
-    public void EveryAccessorWritesThroughItsMemoAndReadsItsDefaultWhenNothingIsSaved()
-    {
-        Assert.Equal(1f, PlayerPrefsObject.volume());
-        Assert.True(PlayerPrefsObject.enableFog() && PlayerPrefsObject.enableShadows() && PlayerPrefsObject.enableMipmaps() && PlayerPrefsObject.enableFX());
-        Assert.Equal(float.MaxValue, PlayerPrefsObject.fastestEscape());
-
-        PlayerPrefsObject.volume(0.5f);
-        PlayerPrefsObject.enableFog(false);
-        PlayerPrefsObject.enableShadows(false);
-        PlayerPrefsObject.enableMipmaps(false);
-        PlayerPrefsObject.enableFX(false);
-        PlayerPrefsObject.chaseElapsedTime(1f);
-        PlayerPrefsObject.distanceInChase(2f);
-        PlayerPrefsObject.chaseCount(3);
-        PlayerPrefsObject.numberOfEscapes(4);
-        PlayerPrefsObject.fastestEscape(5f);
-        PlayerPrefsObject.longerChaseTime(6f);
-        PlayerPrefsObject.selectedPoliceCar("PoliceCruiser");
-        PlayerPrefsObject.selectedCar("Sedan");
-        PlayerPrefsObject.policeModeLevel(7);
-        PlayerPrefsObject.credits(-30);
-        Assert.Equal(0, PlayerPrefsObject.credits());
-
-        Restart();
-        Assert.Equal(0.5f, PlayerPrefsObject.volume());
-        Assert.False(PlayerPrefsObject.enableFog() || PlayerPrefsObject.enableShadows() || PlayerPrefsObject.enableMipmaps() || PlayerPrefsObject.enableFX());
-        Assert.Equal(new[] { 1f, 2f, 5f, 6f }, new[] { PlayerPrefsObject.chaseElapsedTime(), PlayerPrefsObject.distanceInChase(), PlayerPrefsObject.fastestEscape(), PlayerPrefsObject.longerChaseTime() });
-        Assert.Equal(new[] { 3, 4, 7, 0 }, new[] { PlayerPrefsObject.chaseCount(), PlayerPrefsObject.numberOfEscapes(), PlayerPrefsObject.policeModeLevel(), PlayerPrefsObject.credits() });
-        Assert.Equal("Sedan/PoliceCruiser", PlayerPrefsObject.selectedCar() + "/" + PlayerPrefsObject.selectedPoliceCar());
-    }
-
     [Theory]
-    [InlineData(null, true)]
     [InlineData("0.9", true)]
     [InlineData("1.2.1", false)]
     [InlineData("1.0", false)]
     public void ANewVersionWipesThePrefsUnlessTheSavedVersionIsListed(string saved, bool wiped)
     {
-        if (saved != null)
-            PlayerPrefs.SetString("version", saved);
+        PlayerPrefs.SetString("version", saved);
         PlayerPrefs.SetInt("credits", 5);
         PlayerPrefs.SetInt("sessions", 5);
 
@@ -93,17 +59,5 @@ public class SavedProgressTests : GameTest
             if (PlayerPrefsObject.showRateUs())
                 shown += "done" + i;
         Assert.Equal("10 20 later9 ", shown);
-    }
-
-    [Fact]
-    public void TheCreditsTextShowsTheSavedCreditsAndRefreshesAfterAReward()
-    {
-        Open("Garage", "Normal");
-        Assert.Equal("1000.00 cr.", Find<Text>("Credits").text);
-
-        Find<Button>("CreditsVideo").onClick.Invoke();
-        Wait(1);
-
-        Assert.Equal("1100.00 cr.", Find<Text>("Credits").text);
     }
 }

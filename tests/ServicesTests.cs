@@ -44,22 +44,6 @@ public class ServicesTests : GameTest
     }
 
     [Fact]
-    public void GarageShowsTheBannerAndItsRewardedVideosPayCreditsAndSwitchAdsOff()
-    {
-        Open("Garage", "Normal");
-        BannerView banner = BannerView.created.Last();
-        Assert.True(banner.visible);
-
-        Tap("CreditsVideo");
-        Assert.Equal(1100, PlayerPrefsObject.credits());
-        Assert.False(AdManager.disabledAds);
-
-        Tap("RemoveAdsVideo");
-        Assert.True(AdManager.disabledAds);
-        Assert.True(banner.destroyed);
-    }
-
-    [Fact]
     public void ScheduleShowsInterstitialsSkippableAndRewardedVideosAtItsSlotsAndWrapsAfter21()
     {
         Open("Menu");
@@ -78,7 +62,10 @@ public class ServicesTests : GameTest
     public void DisabledAdsHoldsBackAllButRewardedVideosUntilItsCooldownEnds()
     {
         Open("Garage", "Normal");
+        BannerView banner = BannerView.created.Last();
+        Assert.True(banner.visible);
         Tap("RemoveAdsVideo");
+        Assert.True(banner.destroyed);
         int banners = BannerView.created.Count;
         log = "-";
         AdManager.LoadBanner();

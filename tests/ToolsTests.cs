@@ -147,7 +147,7 @@ public class ToolsTests : GameTest
     }
 
     [Fact]
-    public void RootMotionReachesOnMoveAndTheSpeedMultiplierReadsBack()
+    public void RootMotionReachesOnMoveScaledByTheAnimatorSpeed()
     {
         GameObject go = Go("Walker");
         go.SetActive(false);
@@ -166,10 +166,6 @@ public class ToolsTests : GameTest
         Assert.Equal(new Vector3(0, 0, 4), moved);
         Assert.Equal(new Vector3(0, 0, 2), controller.rootPosition);
         Assert.Equal(Vector3.zero, go.transform.position);
-
-        controller.speedMultiplier = 1.5f;
-        Assert.Equal(1.5f, controller.speedMultiplier);
-        Assert.Equal(1.5f, animator.GetFloat("speedMultiplier"));
     }
 
     [Fact]

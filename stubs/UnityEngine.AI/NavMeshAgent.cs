@@ -11,7 +11,6 @@ namespace UnityEngine.AI
 
         public float speed = 3.5f;
         public float angularSpeed = 120f;
-        public float acceleration = 8f;
         public float stoppingDistance;
         public float radius = 0.5f;
         public float height = 2f;

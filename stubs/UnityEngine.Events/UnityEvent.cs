@@ -27,11 +27,6 @@ namespace UnityEngine.Events
             calls.RemoveAll(c => c.Equals(call));
         }
 
-        public void RemoveAllListeners()
-        {
-            calls.Clear();
-        }
-
         /// <summary>A copy, so listeners may add or remove listeners while the event runs.</summary>
         protected List<Delegate> Calls()
         {

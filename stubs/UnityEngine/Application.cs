@@ -105,11 +105,6 @@ namespace UnityEngine
             Write(LogType.Log, message, string.Empty);
         }
 
-        public static void LogFormat(string format, params object[] args)
-        {
-            Log(string.Format(format, args));
-        }
-
         public static void LogWarning(object message)
         {
             Write(LogType.Warning, message, string.Empty);

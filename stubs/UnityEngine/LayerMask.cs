@@ -43,11 +43,6 @@ namespace UnityEngine
             return string.IsNullOrEmpty(layerName) ? -1 : System.Array.IndexOf(names, layerName);
         }
 
-        public static string LayerToName(int layer)
-        {
-            return layer >= 0 && layer < 32 && names[layer] != null ? names[layer] : string.Empty;
-        }
-
         /// <summary>The bits of the named layers; unknown names add nothing.</summary>
         public static int GetMask(params string[] layerNames)
         {

@@ -4,7 +4,6 @@ namespace UnityEngine
     public struct Mathf
     {
         public const float PI = 3.14159274f;
-        public const float Infinity = float.PositiveInfinity;
         public const float Deg2Rad = PI / 180f;
         public const float Rad2Deg = 180f / PI;
         public static readonly float Epsilon = float.Epsilon;
@@ -29,8 +28,6 @@ namespace UnityEngine
         public static float Ceil(float f) { return (float)System.Math.Ceiling(f); }
         public static float Floor(float f) { return (float)System.Math.Floor(f); }
         public static int RoundToInt(float f) { return (int)System.Math.Round(f); }
-        public static int CeilToInt(float f) { return (int)System.Math.Ceiling(f); }
-        public static int FloorToInt(float f) { return (int)System.Math.Floor(f); }
 
         /// <summary>1 for zero and positive values, -1 for negative ones.</summary>
         public static float Sign(float f) { return f >= 0f ? 1f : -1f; }
@@ -53,11 +50,6 @@ namespace UnityEngine
         public static float Lerp(float a, float b, float t)
         {
             return a + (b - a) * Clamp01(t);
-        }
-
-        public static float InverseLerp(float a, float b, float value)
-        {
-            return a != b ? Clamp01((value - a) / (b - a)) : 0f;
         }
 
         public static float MoveTowards(float current, float target, float maxDelta)

@@ -114,11 +114,6 @@ namespace UnityEngine
             EngineLoop.QueueDestroy(obj, t);
         }
 
-        public static void DestroyImmediate(Object obj, bool allowDestroyingAssets = false)
-        {
-            EngineLoop.DestroyNow(obj);
-        }
-
         /// <summary>Moves the object's whole hierarchy (from its root) into the DontDestroyOnLoad scene.</summary>
         public static void DontDestroyOnLoad(Object target)
         {

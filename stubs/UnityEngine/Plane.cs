@@ -34,12 +34,6 @@ namespace UnityEngine
             return Vector3.Dot(m_Normal, point) + m_Distance;
         }
 
-        /// <summary>True when the point is on the side the normal points to.</summary>
-        public bool GetSide(Vector3 point)
-        {
-            return GetDistanceToPoint(point) > 0f;
-        }
-
         /// <summary>enter is the distance along the ray to the plane; false when parallel or behind.</summary>
         public bool Raycast(Ray ray, out float enter)
         {

@@ -341,17 +341,6 @@ namespace UnityEngine
             Save();
         }
 
-        public static bool HasKey(string key)
-        {
-            return Data.ints.ContainsKey(key) || Data.floats.ContainsKey(key) || Data.strings.ContainsKey(key);
-        }
-
-        public static void DeleteKey(string key)
-        {
-            Remove(key);
-            Save();
-        }
-
         public static void DeleteAll()
         {
             store = new Store();

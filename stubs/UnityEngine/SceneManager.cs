@@ -36,19 +36,6 @@ namespace UnityEngine.SceneManagement
 
         public bool isLoaded { get { return data != null && data.isLoaded; } }
 
-        public GameObject[] GetRootGameObjects()
-        {
-            List<GameObject> roots = new List<GameObject>();
-            foreach (GameObject go in EngineLoop.objects)
-            {
-                if (go.sceneData == data && data != null && go.transform.parent == null)
-                {
-                    roots.Add(go);
-                }
-            }
-            return roots.ToArray();
-        }
-
         public static bool operator ==(Scene a, Scene b)
         {
             return a.data == b.data;
@@ -125,16 +112,6 @@ namespace UnityEngine.SceneManagement
         public static Scene GetActiveScene()
         {
             return new Scene(activeScene);
-        }
-
-        public static bool SetActiveScene(Scene scene)
-        {
-            if (scene.data == null || !loaded.Contains(scene.data))
-            {
-                return false;
-            }
-            activeScene = scene.data;
-            return true;
         }
 
         internal static SceneData DontDestroyOnLoadScene

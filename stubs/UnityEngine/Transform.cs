@@ -36,8 +36,6 @@ namespace UnityEngine
 
         public Vector3 eulerAngles { get { return rotation.eulerAngles; } set { rotation = Quaternion.Euler(value); } }
 
-        public Vector3 localEulerAngles { get { return localRot.eulerAngles; } set { localRot = Quaternion.Euler(value); } }
-
         /// <summary>Parent scales multiplied together (rotation ignored, as Unity's approximation).</summary>
         public Vector3 lossyScale { get { return parentT != null ? Scale(parentT.lossyScale, localScl) : localScl; } }
 
@@ -53,13 +51,6 @@ namespace UnityEngine
         public Transform parent { get { return parentT; } set { SetParent(value, true); } }
 
         public Transform root { get { return parentT != null ? parentT.root : this; } }
-
-        public int childCount { get { return children.Count; } }
-
-        public Transform GetChild(int index)
-        {
-            return children[index];
-        }
 
         public void SetParent(Transform parent)
         {
@@ -208,10 +199,9 @@ namespace UnityEngine
         #endregion
     }
 
-    /// <summary>The transform of a UI object: its size and anchored position are plain values.</summary>
+    /// <summary>The transform of a UI object: its size is a plain value.</summary>
     public class RectTransform : Transform
     {
         public Vector2 sizeDelta;
-        public Vector2 anchoredPosition;
     }
 }

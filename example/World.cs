@@ -339,16 +339,9 @@ public static class World
     {
         AudioSource audio = Go(name).AddComponent<AudioSource>();
         audio.playOnAwake = false;
-        audio.clip = BlankClip();
+        // The missing sound art: a blank half-second clip, so a played sound ends.
+        audio.clip = new AudioClip { length = 0.5f };
         return audio;
-    }
-
-    /// <summary>
-    /// The missing sound art: a blank half-second clip, so a played sound ends.
-    /// </summary>
-    static AudioClip BlankClip()
-    {
-        return new AudioClip { length = 0.5f };
     }
 
     static RewardedVideoButton VideoButton(string name, Transform parent, UnityAction<RewardedVideoButton, bool> handler)
@@ -395,10 +388,7 @@ public static class World
 
     static CollectableGroup Coins(string name, CollectableGroup.CollectableGroupId id, UnityAction<CollectableGroup, CollectableItem> onPickUp, params float[] zs)
     {
-        GameObject go = Go(name);
-        AudioSource audio = go.AddComponent<AudioSource>();
-        audio.playOnAwake = false;
-        audio.clip = BlankClip();
+        GameObject go = Sound(name).gameObject;
         for (int i = 0; i < zs.Length; i++)
         {
             GameObject coin = Go(name + "_" + i, go.transform, 0, zs[i]);

@@ -86,10 +86,11 @@ public class GizmosHelper
     public static void DrawArc(Vector3 center, Vector3 normal, Vector3 from, float angle, float radius, bool wire)
     {
         const int segments = 36;
-        Vector3 last = center + from.normalized * radius;
+        Vector3 spoke = from.normalized * radius;
+        Vector3 last = center + spoke;
         for (int i = 0; i <= segments; i++)
         {
-            Vector3 point = center + Quaternion.AngleAxis(angle * i / segments, normal) * from.normalized * radius;
+            Vector3 point = center + Quaternion.AngleAxis(angle * i / segments, normal) * spoke;
             if (i > 0)
                 Gizmos.DrawLine(last, point);
             if (!wire)

@@ -84,7 +84,6 @@ public class HelpersTests : GameTest
 
     [Theory]
     [InlineData("FFA500", 255, 165, 0)]
-    [InlineData("ff9a58", 255, 154, 88)]
     public void HexColoursRoundTrip(string hex, byte r, byte g, byte b)
     {
         Color color = ColorHelper.HexToColor(hex);

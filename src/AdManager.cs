@@ -606,6 +606,13 @@ public class AdManager : MonoBehaviour
 			return;
 		}
 
+		// At the end the schedule wraps, so its 21 steps repeat in a cycle. The wrap waits for the
+		// next step, so LastScheduledAdsWasVideo still sees the final one.
+		if (scheduleIx >= schedule.Length)
+		{
+			scheduleIx = 0;
+		}
+
 		// Clamped in case scheduleIx was changed from outside.
 		scheduleIx = Mathf.Clamp(scheduleIx, 0, schedule.Length - 1);
 		
@@ -630,11 +637,5 @@ public class AdManager : MonoBehaviour
 		// The index moves on even when the ad was skipped or not ready, so the rotation keeps its
 		// pace.
 		scheduleIx++;
-		
-		// At the end the schedule wraps, so its 21 steps repeat in a cycle.
-		if (scheduleIx >= schedule.Length)
-		{
-			scheduleIx = 0;
-		}
 	}
 }

@@ -92,7 +92,7 @@ public static class CommonHelper
         {
             TimeSpan t = TimeSpan.FromSeconds(seconds);
             return string.Format("{0}.{1:D3}",
-                t.Seconds, t.Milliseconds);
+                (int)t.TotalSeconds, t.Milliseconds);
         }
     }
 

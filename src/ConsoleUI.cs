@@ -70,8 +70,10 @@ public class ConsoleUI : Graphic
         fpsText.text = "FPS: -- (-- ms)";
         fpsText.color = overThresholdColor;
 
-        // The first FPS reading waits about a second; until then the placeholder is shown.
-        fpsNextUpdate = (useUnscaledtime ? Time.unscaledTime : Time.time) + 1;
+        // The first FPS reading waits about a second from now; until then the placeholder is shown.
+        framesCount = 0;
+        lastTime = useUnscaledtime ? Time.unscaledTime : Time.time;
+        fpsNextUpdate = lastTime + 1;
     }
 
     protected override void OnDisable()
@@ -147,11 +149,11 @@ public class ConsoleUI : Graphic
 
         Debugger.AddLog(condition, stackTrace, type, logColor);
 
-        // Once past maxLines, the text drops everything up to its first newline, so it stays in
-        // step with the Debugger list.
+        // Once past maxLines, the text drops everything up to the newline that starts the next
+        // entry, so it stays in step with the Debugger list even when a condition spans lines.
         if(Debugger.PopFirstLog(maxLines))
         {
-            consoleText.text = consoleText.text.Substring(consoleText.text.IndexOf("\n") + 1);
+            consoleText.text = consoleText.text.Substring(consoleText.text.IndexOf("\n <color=#") + 1);
         }
 
         // The newline is left off the first entry. Only the condition is shown, not the stack

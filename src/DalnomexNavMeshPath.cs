@@ -75,8 +75,8 @@ public class DalnomexNavMeshPath
 	/// </summary>
 	public virtual void Clear()
 	{
-		// length is left as it was; callers that rely on it after Clear must reset it themselves.
 		corners.Clear();
+		length = 0;
 	}
 
 	/// <summary>

@@ -199,6 +199,8 @@ public class GPSNetwork : MonoBehaviour, RealTimeMultiplayerListener
 		if(success) {
 			_me = PlayGamesPlatform.Instance.RealTime.GetSelf();
 			_master = _me;
+			// The master is the first of the sorted participants, the same one on every device.
+			this.UpdateParticipantsList();
 			_updateNetworkTime = true;
 			if(GPSNetwork.onJoinedRoom != null) {
 				GPSNetwork.onJoinedRoom();
@@ -252,6 +254,7 @@ public class GPSNetwork : MonoBehaviour, RealTimeMultiplayerListener
 
 	public virtual void OnPeersConnected (string[] participantIds)
 	{
+		this.UpdateParticipantsList();
 		if(this._ready) {
 			foreach(string participantId in participantIds) {
 				GPSNetwork.SendReady(participantId);
@@ -446,6 +449,9 @@ public class GPSNetwork : MonoBehaviour, RealTimeMultiplayerListener
 	public static GameObject Instantiate (string resource, Vector3 position, Quaternion rotation, string networkParams = null)
 	{
 		GPSNetworkView nv = GPSNetwork.instance.InstantiateNetworkView(resource, position, rotation, null, 0, networkParams);
+		if(nv == null) {
+			return null;
+		}
 		if(GPSNetwork.instance._ready) {
 			GPSNetwork.instance.SendMyNetworkView(nv);
 		}
@@ -460,6 +466,7 @@ public class GPSNetwork : MonoBehaviour, RealTimeMultiplayerListener
 		GPSNetworkView nv = instance.GetComponent<GPSNetworkView>();
 		if(nv == null) {
 			Debugger.LogError("nv == null");
+			GameObject.Destroy(instance);
 			return null;
 		}
 		instance.SetActive(false);

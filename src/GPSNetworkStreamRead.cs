@@ -1,7 +1,9 @@
 using UnityEngine;
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Text;
+using System.Text.RegularExpressions;
 
 public class GPSNetworkStreamRead
 {
@@ -27,7 +29,7 @@ public class GPSNetworkStreamRead
 		}
 
 		string current = this.readerQueue.Dequeue();
-		if(!float.TryParse(current, out value)) {
+		if(!float.TryParse(current, NumberStyles.Float, CultureInfo.InvariantCulture, out value)) {
 			value = 0;
 		}
 	}
@@ -65,7 +67,8 @@ public class GPSNetworkStreamRead
 			value = string.Empty;
 			return;
 		}
-		value = this.readerQueue.Dequeue();
+		// "\p" and "\\" are the writer's escapes for "|" and "\".
+		value = Regex.Replace(this.readerQueue.Dequeue(), @"\\(.)", m => (m.Groups[1].Value == "p" ? "|" : m.Groups[1].Value));
 	}
 
 	public virtual void Read(out Vector3 value)
@@ -80,13 +83,13 @@ public class GPSNetworkStreamRead
 		string[] xyz = current.Split(',');
 
 		value = new Vector3();
-		if(!float.TryParse(xyz[0], out value.x)) {
+		if(!float.TryParse(xyz[0], NumberStyles.Float, CultureInfo.InvariantCulture, out value.x)) {
 			value.x = 0;
 		}
-		if(!float.TryParse(xyz[1], out value.y)) {
+		if(!float.TryParse(xyz[1], NumberStyles.Float, CultureInfo.InvariantCulture, out value.y)) {
 			value.y = 0;
 		}
-		if(!float.TryParse(xyz[2], out value.z)) {
+		if(!float.TryParse(xyz[2], NumberStyles.Float, CultureInfo.InvariantCulture, out value.z)) {
 			value.z = 0;
 		}
 	}
@@ -103,16 +106,16 @@ public class GPSNetworkStreamRead
 		string[] xyzw = current.Split(',');
 		
 		value = new Quaternion();
-		if(!float.TryParse(xyzw[0], out value.x)) {
+		if(!float.TryParse(xyzw[0], NumberStyles.Float, CultureInfo.InvariantCulture, out value.x)) {
 			value.x = 0;
 		}
-		if(!float.TryParse(xyzw[1], out value.y)) {
+		if(!float.TryParse(xyzw[1], NumberStyles.Float, CultureInfo.InvariantCulture, out value.y)) {
 			value.y = 0;
 		}
-		if(!float.TryParse(xyzw[2], out value.z)) {
+		if(!float.TryParse(xyzw[2], NumberStyles.Float, CultureInfo.InvariantCulture, out value.z)) {
 			value.z = 0;
 		}
-		if(!float.TryParse(xyzw[3], out value.w)) {
+		if(!float.TryParse(xyzw[3], NumberStyles.Float, CultureInfo.InvariantCulture, out value.w)) {
 			value.w = 0;
 		}
 	}

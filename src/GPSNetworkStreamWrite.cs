@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Globalization;
 using System.Text;
 
 /// <summary>
@@ -42,8 +43,9 @@ public class GPSNetworkStreamWrite
 
     public virtual void Write(float value)
     {
-        // Floats always carry four decimals, e.g. 1.5f becomes "1.5000".
-        string str = string.Format("{0:0.0000}", value);
+        // Floats always carry four decimals and a point whatever the device's culture, e.g. 1.5f
+        // becomes "1.5000".
+        string str = string.Format(CultureInfo.InvariantCulture, "{0:0.0000}", value);
         Enqueue(str);
     }
 
@@ -68,18 +70,20 @@ public class GPSNetworkStreamWrite
             value = string.Empty;
         }
 
-        Enqueue(value);
+        // A "|" goes out as "\p" (and a "\" as "\\"), so it cannot split the field; the reader
+        // turns them back.
+        Enqueue(value.Replace("\\", "\\\\").Replace("|", "\\p"));
     }
 
     public virtual void Write(UnityEngine.Vector3 value)
     {
-        string str = string.Format("{0:0.0000},{1:0.0000},{2:0.0000}", value.x, value.y, value.z);
+        string str = string.Format(CultureInfo.InvariantCulture, "{0:0.0000},{1:0.0000},{2:0.0000}", value.x, value.y, value.z);
         Enqueue(str);
     }
 
     public virtual void Write(UnityEngine.Quaternion value)
     {
-        string str = string.Format("{0:0.0000},{1:0.0000},{2:0.0000},{3:0.0000}", value.x, value.y, value.z, value.w);
+        string str = string.Format(CultureInfo.InvariantCulture, "{0:0.0000},{1:0.0000},{2:0.0000},{3:0.0000}", value.x, value.y, value.z, value.w);
         Enqueue(str);
     }
 

@@ -21,7 +21,11 @@ public static class GameObjectHelper
         {
             center += renderer.bounds.center;
         }
-        center /= renderers.Length;
+        // With no renderer the box stays empty at the origin.
+        if (renderers.Length > 0)
+        {
+            center /= renderers.Length;
+        }
         
         Bounds bounds_ = new Bounds(center, Vector3.zero);
 

@@ -154,7 +154,9 @@ public class Garage : MonoBehaviour
             else
             {
                 SetNextGiftCarSettings(PlayerPrefsObject.credits());
-                gameSetting = nextGiftCarSetting;
+                // With no locked car left there is no gift, and the saved selection (or the first
+                // car) is shown.
+                gameSetting = nextGiftCarSetting ?? gameSetting ?? GameSettings.GetFirstCarSetting();
             }
         }
         else
@@ -162,8 +164,6 @@ public class Garage : MonoBehaviour
             gameSetting = AppConst.garageScene.selectedCarSetting;
         }
 
-        // gameSetting must be non-null here, because a null reaches this line when the gift lookup
-        // finds no car or a fallback returns null.
         var prefab = GameSettings.GetCarPrefab(gameSetting.name);
 
         InstantiateCurrentSelectedCar(prefab);

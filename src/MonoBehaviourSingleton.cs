@@ -70,6 +70,12 @@ public abstract class MonoBehaviourSingleton<T> : MonoBehaviour where T : MonoBe
 
 	protected virtual void OnDestroy()
 	{
+		// A duplicate that SetInstance destroyed leaves the live instance as it is.
+		if (_instance != null && _instance != this)
+		{
+			return;
+		}
+
 		_instance = null;
 		isDestroyed = true;
 	}

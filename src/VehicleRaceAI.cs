@@ -33,7 +33,7 @@ public class VehicleRaceAI : VehicleAI
         nextPosition = trackPath.ToWorldPosition(nextPosition);
 
         // Seeded once from the nearest point; afterwards only control-point events change it.
-        if (currSegment == null) SetCurrentSegment(trackPath.TFToSegment(tf));
+        if (currSegment == null) SetCurrentSegment(trackPath.TFToSegment(trackPath.GetNearestPointTF(local, out nearest)));
 
         base.Update();
     }

@@ -80,6 +80,13 @@ public class GarageTests : GameTest
         Assert.Equal("PoliceInterceptor", Browse("Gift"));
         Open("Garage", "Normal");
         Assert.Null(GameObject.Find("Gift"));
+
+        // asked for the gift car with no civil car left locked: the first car shows
+        World.OpenScene(new[] { "Garage", "Normal" });
+        AppConst.garageScene.toGift = true;
+        EngineLoop.Frame();
+        EngineLoop.Frame();
+        Assert.Equal("Hatchback", Shown());
     }
 
     [Fact]

@@ -43,6 +43,7 @@ public class HelpersTests : GameTest
         clone.GetComponent<Car>().RemoveCloneInName();
         Assert.Equal("Sedan", clone.name);
         Assert.True(prefab.IsPrefab() && !clone.IsPrefab());
+        Assert.Equal(new Bounds(Vector3.zero, Vector3.zero), new GameObject("Empty").ComputeBounds());
         Assert.True(clone.InMask("Vehicle") && clone.NotInMask(LayerMask.GetMask("Building")));
 
         Assert.Equal(new List<string> { "1", "a b" }, CommonHelper.XMLDeserialize<List<string>>(CommonHelper.XMLSerialize(new List<string> { "1", "a b" })));

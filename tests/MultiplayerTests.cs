@@ -165,6 +165,8 @@ public class MultiplayerTests : GameTest, System.IDisposable
     [Fact]
     public void MessagesRoundTripInTheHeaderAndBarFormat()
     {
+        // a device whose culture writes decimal commas
+        System.Threading.Thread.CurrentThread.CurrentCulture = new System.Globalization.CultureInfo("de-DE");
         GPSNetworkStreamWrite w = new GPSNetworkStreamWrite("H");
         w.Write(1.5f);
         w.Write(-3);
@@ -172,14 +174,15 @@ public class MultiplayerTests : GameTest, System.IDisposable
         w.Write((string)null);
         w.Write(new Vector3(1, 2, 3));
         w.Write(new Quaternion(0, 0.5f, 0, 1));
-        w.Write("a b");
+        w.Write("a b|c\\d");
         byte[] data = w.Serialize();
-        Assert.Equal("H#1.5000|-3|1||1.0000,2.0000,3.0000|0.0000,0.5000,0.0000,1.0000|a b", Encoding.UTF8.GetString(data));
+        Assert.Equal("H#1.5000|-3|1||1.0000,2.0000,3.0000|0.0000,0.5000,0.0000,1.0000|a b\\pc\\\\d", Encoding.UTF8.GetString(data));
 
         GPSNetworkStreamRead r = new GPSNetworkStreamRead(data);
         float f; int i; bool b; string s, t; Vector3 v; Quaternion q;
         r.Read(out f); r.Read(out i); r.Read(out b); r.Read(out s); r.Read(out v); r.Read(out q); r.Read(out t);
-        Assert.Equal("H 1.5 -3 True  (1.0, 2.0, 3.0) 0.5 a b", string.Join(" ", r.header, f, i, b, s, v, q.y, t));
+        System.Threading.Thread.CurrentThread.CurrentCulture = System.Globalization.CultureInfo.InvariantCulture;
+        Assert.Equal("H 1.5 -3 True  (1.0, 2.0, 3.0) 0.5 a b|c\\d", string.Join(" ", r.header, f, i, b, s, v, q.y, t));
         r.Read(out i); r.Read(out b); r.Read(out s); r.Read(out q);
         Assert.True(i == 0 && !b && s == "" && q == Quaternion.identity);
 
@@ -254,6 +257,7 @@ public class MultiplayerTests : GameTest, System.IDisposable
         Assert.True(GPSNetworkTime.clock < 10);
 
         rt.AddPeer("a-master", "Master");
+        Assert.False(GPSNetwork.isMaster);
         Assert.Equal("a-master", GPSNetwork.participants[0].ParticipantId);
         From("a-master", "GPS_PING_RSP#" + GPSNetworkTime.timestamp + "|500");
         Wait(0.5f);

@@ -54,6 +54,8 @@ public class ServicesTests : GameTest
             int interstitials = InterstitialAd.created.Count;
             AdManager.ShowScheduledAds();
             shown += InterstitialAd.created.Count > interstitials ? "I" : log;
+            if (i == 20)
+                Assert.True(AdManager.LastScheduledAdsWasVideo());
         }
         Assert.Equal("--I--S--RIISIIRIISIIR--I", shown);
     }

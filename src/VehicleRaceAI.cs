@@ -27,13 +27,13 @@ public class VehicleRaceAI : VehicleAI
         // world space.
         local = trackPath.ToLocalPosition(transform.position);
         tf = trackPath.GetNearestPointTF(local, out nearest);
+        // Seeded once from the nearest point, before tf moves on; afterwards only control-point
+        // events change it.
+        if (currSegment == null) SetCurrentSegment(trackPath.TFToSegment(tf));
         // Look ahead by the agent radius plus 15 units, looping past the spline's end; tf is
         // advanced in place.
         nextPosition = trackPath.MoveByLengthFast(ref tf, ref direction, agent.radius + 15f, CurvyClamping.Loop);
         nextPosition = trackPath.ToWorldPosition(nextPosition);
-
-        // Seeded once from the nearest point; afterwards only control-point events change it.
-        if (currSegment == null) SetCurrentSegment(trackPath.TFToSegment(trackPath.GetNearestPointTF(local, out nearest)));
 
         base.Update();
     }

@@ -53,6 +53,7 @@ public class GPSNetwork : MonoBehaviour, RealTimeMultiplayerListener
 	protected Participant _me;
 	protected Participant _master;
 	protected bool _updateNetworkTime;
+	protected static bool leftRoomEventSent;
 	protected bool _updateParticipantsList;
 	protected float nextPing;
 	protected List<Participant> _participants;
@@ -141,7 +142,8 @@ public class GPSNetwork : MonoBehaviour, RealTimeMultiplayerListener
 	public static Invitation[] invitations {
 		get {
 			GPSNetwork.instance.InvitationsUpdate();
-			return GPSNetwork.instance._invitations;
+			// A copy, so the next refresh cannot wipe an array a caller holds.
+			return (Invitation[]) GPSNetwork.instance._invitations.Clone();
 		}
 	}
 
@@ -227,6 +229,8 @@ public class GPSNetwork : MonoBehaviour, RealTimeMultiplayerListener
 				GPSNetwork.onLeftRoom();
 			}
 		}
+		// The event, once raised here, is not raised again when the room is left.
+		GPSNetwork.leftRoomEventSent = triggerEventBeforSend;
 		PlayGamesPlatform.Instance.RealTime.LeaveRoom();
 	}
 
@@ -240,9 +244,10 @@ public class GPSNetwork : MonoBehaviour, RealTimeMultiplayerListener
 		this.participantsReady.Clear();
 		this._ready = false;
 		this._updateNetworkTime = false;
-		if(GPSNetwork.onLeftRoom != null) {
+		if(GPSNetwork.onLeftRoom != null && !GPSNetwork.leftRoomEventSent) {
 			GPSNetwork.onLeftRoom();
 		}
+		GPSNetwork.leftRoomEventSent = false;
 	}
 	
 	public virtual void OnParticipantLeft (Participant participant)

@@ -148,118 +148,118 @@ public class Gameplay : MonoBehaviourSingleton<Gameplay>
 
     public static float defaultAllowedMaxSpeed
     {
-		get { return MonoBehaviourSingleton<Gameplay>.instance._defaultAllowedMaxSpeed; }
+		get { return instance._defaultAllowedMaxSpeed; }
     }
 
     public static float remainingToReachAllowedMaxSpeedNormalized
     {
-        get { return MonoBehaviourSingleton<Gameplay>.instance.RemainingToReachAllowedMaxSpeedNormalized(); }
+        get { return instance.RemainingToReachAllowedMaxSpeedNormalized(); }
     }
 	
 	public static float remainingToEscapeNormalized
 	{
-		get { return MonoBehaviourSingleton<Gameplay>.instance.RemainingToEscapeNormalized(); }
+		get { return instance.RemainingToEscapeNormalized(); }
 	}
 
 	public static Gameplay.ThiefModeState thiefModeState
 	{
-		get { return MonoBehaviourSingleton<Gameplay>.instance._thiefModeState; }
-		set { MonoBehaviourSingleton<Gameplay>.instance._thiefModeState = value; }
+		get { return instance._thiefModeState; }
+		set { instance._thiefModeState = value; }
 	}
 
     public static float elapsedTime
 	{
-		get { return MonoBehaviourSingleton<Gameplay>.instance._elapsedTime; }
+		get { return instance._elapsedTime; }
 	}
 	
 	public static float chaseElapsedTime
 	{
-		get { return MonoBehaviourSingleton<Gameplay>.instance._chaseElapsedTime; }
+		get { return instance._chaseElapsedTime; }
 	}
 	
 	public static float fastestEscape
 	{
-		get { return MonoBehaviourSingleton<Gameplay>.instance._fastestEscape; }
+		get { return instance._fastestEscape; }
 	}
 	
 	public static float longerChase
 	{
-		get { return MonoBehaviourSingleton<Gameplay>.instance._longerChase; }
+		get { return instance._longerChase; }
 	}
 
     public static float totalDistance
 	{
-		get { return MonoBehaviourSingleton<Gameplay>.instance._totalDistance; }
+		get { return instance._totalDistance; }
 	}
 	
 	public static float chaseDistance
 	{
-		get { return MonoBehaviourSingleton<Gameplay>.instance._chaseDistance; }
+		get { return instance._chaseDistance; }
 	}
 
 	public static float currentChaseElapsedTime
 	{
-		get { return MonoBehaviourSingleton<Gameplay>.instance._currentChaseElapsedTime; }
+		get { return instance._currentChaseElapsedTime; }
 	}
 	
 	public static float currentChaseDistance
 	{
-		get { return MonoBehaviourSingleton<Gameplay>.instance._currentChaseDistance; }
+		get { return instance._currentChaseDistance; }
 	}
 	
 	public static int chaseCount
 	{
-		get { return MonoBehaviourSingleton<Gameplay>.instance._chaseCount; }
+		get { return instance._chaseCount; }
 	}
 	
 	public static int escapeCount
 	{
-		get { return MonoBehaviourSingleton<Gameplay>.instance._escapeCount; }
+		get { return instance._escapeCount; }
 	}
 		
 	public static int catchesCount
 	{
-		get { return MonoBehaviourSingleton<Gameplay>.instance._catchesCount; }
+		get { return instance._catchesCount; }
 	}
 
     public static bool isInInfregement
     {
-        get { return MonoBehaviourSingleton<Gameplay>.instance._isInInfregement; }
+        get { return instance._isInInfregement; }
     }
 
     public static bool isEscaping
     {
-        get { return MonoBehaviourSingleton<Gameplay>.instance._isEscaping; }
+        get { return instance._isEscaping; }
     }
 
     public static bool isCatching
     {
-        get { return MonoBehaviourSingleton<Gameplay>.instance._isCatching; }
+        get { return instance._isCatching; }
     }
 
     public static bool restoringAfterChase
     {
-        get { return MonoBehaviourSingleton<Gameplay>.instance._restoringAfterChase; }
+        get { return instance._restoringAfterChase; }
     }
 	
 	public static string unitSpeedLabel
 	{
-		get { return MonoBehaviourSingleton<Gameplay>.instance._unitSpeedLabel; }
+		get { return instance._unitSpeedLabel; }
 	}
 	
 	public static string unitLengthLabel
 	{
-		get { return MonoBehaviourSingleton<Gameplay>.instance._unitLengthLabel; }
+		get { return instance._unitLengthLabel; }
 	}
 	
 	public static float unitSpeedFactor
 	{
-		get { return MonoBehaviourSingleton<Gameplay>.instance._unitSpeedFactor; }
+		get { return instance._unitSpeedFactor; }
 	}
 	
 	public static float unitLengthFactor
 	{
-		get { return MonoBehaviourSingleton<Gameplay>.instance._unitLengthFactor; }
+		get { return instance._unitLengthFactor; }
 	}
 
 

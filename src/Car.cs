@@ -693,7 +693,7 @@ public class Car : MonoBehaviour
     {
         gameSetting = GameSettings.UnlockCar(gameSetting.name);
         // Returns true only if the stored setting came back unlocked.
-        return (currentState == GameState.Unlocked ? true : false);
+        return currentState == GameState.Unlocked;
     }
 
     protected virtual void Health_OnDecrease(VehicleHealth health)

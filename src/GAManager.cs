@@ -25,7 +25,7 @@ public class GAManager : MonoBehaviour, ISerializationCallbackReceiver
 				GAManager prefab = Resources.Load<GAManager>(RESOURCE_NAME);
 				if (prefab != null)
 				{
-					_instance = (GAManager)Instantiate(prefab);
+					_instance = Instantiate(prefab);
 					GameObjectHelper.RemoveCloneInName(_instance);
 				}
 				else

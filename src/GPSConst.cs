@@ -52,14 +52,14 @@ public static class GPSConst
 		int chaseCount = PlayerPrefsObject.chaseCount();
 		if (chaseCount > 0)
 		{
-			GPSManager.ReportLeaderboardScore(LEADERBOARD_CHASES, (long)chaseCount);
+			GPSManager.ReportLeaderboardScore(LEADERBOARD_CHASES, chaseCount);
 			yield return null;
 		}
 
 		int numberOfEscapes = PlayerPrefsObject.numberOfEscapes();
 		if (numberOfEscapes > 0)
 		{
-			GPSManager.ReportLeaderboardScore(LEADERBOARD_ESCAPES, (long)numberOfEscapes);
+			GPSManager.ReportLeaderboardScore(LEADERBOARD_ESCAPES, numberOfEscapes);
 			yield return null;
 		}
 

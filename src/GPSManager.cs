@@ -82,7 +82,7 @@ public class GPSManager : MonoBehaviour
 				GPSManager prefab = Resources.Load<GPSManager>(RESOURCE_NAME);
 				if (prefab != null)
 				{
-					_instance = (GPSManager)Instantiate(prefab);
+					_instance = Instantiate(prefab);
 					GameObjectHelper.RemoveCloneInName(_instance);
 				}
 				else
@@ -143,7 +143,7 @@ public class GPSManager : MonoBehaviour
 	{
 		get
 		{
-			return ((PlayGamesLocalUser)Social.localUser).image as Texture2D;
+			return ((PlayGamesLocalUser)Social.localUser).image;
 		}
 	}
 

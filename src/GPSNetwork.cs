@@ -19,7 +19,7 @@ public class GPSNetwork : MonoBehaviour, RealTimeMultiplayerListener
 				// 1. Try to load the prefab from Resources
 				GPSNetwork instance = Resources.Load<GPSNetwork>(GPSNetwork.RESOURCE_NAME);
 				if(instance != null) {
-					GPSNetwork._instance = GameObject.Instantiate(instance) as GPSNetwork;
+					GPSNetwork._instance = GameObject.Instantiate(instance);
 					GameObjectHelper.RemoveCloneInName(GPSNetwork._instance);
 				}					
 

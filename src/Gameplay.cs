@@ -373,7 +373,7 @@ public class Gameplay : MonoBehaviourSingleton<Gameplay>
                 {
                     foreach (Car policeCar in policeCars)
                     {
-                        policeCar.onCollisionEnter -= new Car.OnCollisionEvent(PoliceCar_OnCollisionEnter);
+                        policeCar.onCollisionEnter -= PoliceCar_OnCollisionEnter;
                     }
                 }
                 
@@ -965,7 +965,7 @@ public class Gameplay : MonoBehaviourSingleton<Gameplay>
             policeCar.policeAI.policeState = VehiclePoliceAI.State.Patrol;
             
             policeCar.policeAI.StartAI ();
-            policeCar.onCollisionEnter += new Car.OnCollisionEvent (this.PoliceCar_OnCollisionEnter);
+            policeCar.onCollisionEnter += this.PoliceCar_OnCollisionEnter;
             
             
             policeCar.mapMarker.marker = this.policeCarMarker;
@@ -1012,7 +1012,7 @@ public class Gameplay : MonoBehaviourSingleton<Gameplay>
         VehicleNavigatorManager.AddVehicle(this.thiefCar.thiefAI);
 
         this.thiefCar.mapMarker.marker = this.policeCarMarker;
-        this.thiefCar.thiefAI.onCollision += new VehicleThiefAI.OnCollisionEvent (this.ThiefCar_OnCollision);
+        this.thiefCar.thiefAI.onCollision += this.ThiefCar_OnCollision;
         this.radar.AddMarker (this.thiefCar.transform);
         
         this.thiefColliders = this.thiefCar.GetComponentsInChildren<Collider>();
@@ -1259,7 +1259,7 @@ public class Gameplay : MonoBehaviourSingleton<Gameplay>
         {
 			// While chasing, collision handlers are detached so bumping a police car does not call
 			// StartChase again. EndChase reattaches them only after restorePoliceTime.
-			policeCar.onCollisionEnter -= new Car.OnCollisionEvent (this.PoliceCar_OnCollisionEnter);
+			policeCar.onCollisionEnter -= this.PoliceCar_OnCollisionEnter;
             policeCar.policeAI.StartChase ();
             policeCar.PlayPoliceSiren ();
 			
@@ -1327,7 +1327,7 @@ public class Gameplay : MonoBehaviourSingleton<Gameplay>
             // - all police cars
             foreach (Car policeCar in this.policeCars)
             {
-                policeCar.onCollisionEnter += new Car.OnCollisionEvent (this.PoliceCar_OnCollisionEnter);
+                policeCar.onCollisionEnter += this.PoliceCar_OnCollisionEnter;
             }
         }, this.restorePoliceTime);
 	}
@@ -1599,7 +1599,7 @@ public class Gameplay : MonoBehaviourSingleton<Gameplay>
         this.timeToEscapeTimeout = 0;
         // The handler is detached so a late collision cannot also show the catch result after the
         // escape.
-        this.thiefCar.thiefAI.onCollision -= new VehicleThiefAI.OnCollisionEvent (this.ThiefCar_OnCollision);
+        this.thiefCar.thiefAI.onCollision -= this.ThiefCar_OnCollision;
         this.thiefEscapedSplashScreen.Show ();
     }
     
@@ -1638,7 +1638,7 @@ public class Gameplay : MonoBehaviourSingleton<Gameplay>
             {
                 // The handler is detached before the splash is shown, so further collisions cannot
                 // trigger the catch result twice.
-                this.thiefCar.thiefAI.onCollision -= new VehicleThiefAI.OnCollisionEvent (this.ThiefCar_OnCollision);
+                this.thiefCar.thiefAI.onCollision -= this.ThiefCar_OnCollision;
                 this.thiefCatchedSplashScreen.Show ();
             }
         }

@@ -490,7 +490,7 @@ public class Garage : MonoBehaviour
             if (!unlockAudio.isPlaying) unlockAudio.Play();
 
             SetUnlockPanel();
-            GAManager.LogEvent("Rewarded Video", string.Format("Credits Rewarded Video watched"), string.Empty, 0);
+            GAManager.LogEvent("Rewarded Video", "Credits Rewarded Video watched", string.Empty, 0);
         }
     }
 

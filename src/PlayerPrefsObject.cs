@@ -68,7 +68,7 @@ public class PlayerPrefsObject : PlayerPrefsObjectBase<PlayerPrefsObject>
     {
         // Passing isDone only records the answer and returns false without counting: true stores
         // -1 (never ask again), false restarts the cycle at 1.
-        if(isDone != null && isDone != null)
+        if(isDone != null)
         {
             if(isDone.Value)
             {

@@ -137,12 +137,12 @@ public class AdManager : MonoBehaviour
 		{
 			if (_instance == null)
 			{
-				AdManager aux = Resources.Load<AdManager>(RESOURCE_NAME);
-				if (aux != null)
+				AdManager prefab = Resources.Load<AdManager>(RESOURCE_NAME);
+				if (prefab != null)
 				{
 					// Instantiate runs Awake, which initializes the SDKs before _instance is
 					// returned.
-					_instance = Instantiate<AdManager>(aux);
+					_instance = Instantiate<AdManager>(prefab);
 					GameObjectHelper.RemoveCloneInName(_instance);
 				}
 				else
@@ -443,10 +443,10 @@ public class AdManager : MonoBehaviour
 			.TagForChildDirectedTreatment(true)
 			.Build();
 
-		string temp = Application.systemLanguage.ToString();
+		string systemLanguage = Application.systemLanguage.ToString();
 
 		// The system language enum name decides which keyword set is used, for example "Spanish".
-		if (temp.ToLower().Contains("spanish"))
+		if (systemLanguage.ToLower().Contains("spanish"))
 		{
 			result.Keywords.Add("+carreras +juego");
 			result.Keywords.Add("+autos +juego");
@@ -457,7 +457,7 @@ public class AdManager : MonoBehaviour
 			result.Keywords.Add("+futbol +juego");
 			result.Keywords.Add("+nba +juego");
 		}
-		else if (temp.ToLower().Contains("portuguese"))
+		else if (systemLanguage.ToLower().Contains("portuguese"))
 		{
 			result.Keywords.Add("+carreras +jogo");
 			result.Keywords.Add("+carro +jogo");

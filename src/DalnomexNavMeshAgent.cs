@@ -248,14 +248,7 @@ public class DalnomexNavMeshAgent : MonoBehaviour
 		// copied again.
 		if (target != Vector3.zero)
 		{
-			if (!agent.SetDestination(target))
-			{
-				result = false;
-			}
-			else
-			{
-				result = true;
-			}
+			result = agent.SetDestination(target);
 		}
 
 		if (result)

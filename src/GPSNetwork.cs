@@ -17,16 +17,16 @@ public class GPSNetwork : MonoBehaviour, RealTimeMultiplayerListener
 		{
 			if(GPSNetwork._instance == null) {
 				// 1. Try to load the prefab from Resources
-				GPSNetwork instance = Resources.Load<GPSNetwork>(GPSNetwork.RESOURCE_NAME);
-				if(instance != null) {
-					GPSNetwork._instance = GameObject.Instantiate(instance);
+				GPSNetwork prefab = Resources.Load<GPSNetwork>(GPSNetwork.RESOURCE_NAME);
+				if(prefab != null) {
+					GPSNetwork._instance = GameObject.Instantiate(prefab);
 					GameObjectHelper.RemoveCloneInName(GPSNetwork._instance);
 				}					
 
 				// 2. Not found? Let's create it...
 				else {
-					GameObject gameObject = new GameObject();
-					GPSNetwork._instance = gameObject.AddComponent<GPSNetwork>();
+					GameObject go = new GameObject();
+					GPSNetwork._instance = go.AddComponent<GPSNetwork>();
 					GPSNetwork._instance.name = "GPSNetwork";
 				}
 			}

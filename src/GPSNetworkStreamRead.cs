@@ -124,17 +124,17 @@ public class GPSNetworkStreamRead
 	
 	public virtual void Deserialize (byte[] data)
 	{
-		string tmp = Encoding.UTF8.GetString(data);
+		string message = Encoding.UTF8.GetString(data);
 		
-		int headerIndex = tmp.IndexOf("#");
-		this.header = tmp.Substring(0, headerIndex);
-		tmp = tmp.Remove(0, headerIndex+1);
+		int headerIndex = message.IndexOf("#");
+		this.header = message.Substring(0, headerIndex);
+		message = message.Remove(0, headerIndex+1);
 		
-		string[] s = tmp.Split("|".ToCharArray());
+		string[] values = message.Split("|".ToCharArray());
 		if(this.readerQueue != null) {
 			this.readerQueue.Clear();
 		}
 		
-		this.readerQueue = new Queue<string>(s);
+		this.readerQueue = new Queue<string>(values);
 	}
 }

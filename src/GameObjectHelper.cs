@@ -27,14 +27,14 @@ public static class GameObjectHelper
             center /= renderers.Length;
         }
         
-        Bounds bounds_ = new Bounds(center, Vector3.zero);
+        Bounds bounds = new Bounds(center, Vector3.zero);
 
         foreach (Renderer renderer in renderers)
         {            
-            bounds_.Encapsulate(renderer.bounds);
+            bounds.Encapsulate(renderer.bounds);
         }
 
-        return bounds_;
+        return bounds;
     }
     
     /// <summary>
@@ -117,8 +117,7 @@ public static class GameObjectHelper
     public static bool InMask(this GameObject go, params string[] layerNames)
     {
         // Layer names that do not exist add nothing to the mask.
-        bool value = (LayerMask.GetMask(layerNames) & (1 << go.layer)) != 0;
-        return value;
+        return (LayerMask.GetMask(layerNames) & (1 << go.layer)) != 0;
     }
 
     /// <summary>
@@ -130,8 +129,7 @@ public static class GameObjectHelper
     public static bool InMask(this GameObject go, LayerMask mask)
     {
         // go.layer is 0 to 31, so the shift selects exactly one bit.
-        bool value = ((mask & (1 << go.layer)) != 0);
-        return value;
+        return (mask & (1 << go.layer)) != 0;
     }
 
     /// <summary>
@@ -174,24 +172,22 @@ public static class GameObjectHelper
         // indexLODs[k] pairs with screenRelativeTransitionHeights[k]. LODs that are not listed are
         // dropped from the group and their renderers are disabled. Kept LODs stay in their
         // original order, so heights must decrease along that order.
-        LOD[] newLods = lodGroup.GetLODs();
+        LOD[] lods = lodGroup.GetLODs();
 
         List<LOD> newLodList = new List<LOD>();
-        for (int i = 0; i < newLods.Length; i++)
+        for (int i = 0; i < lods.Length; i++)
         {
-            LOD newlod = newLods[i];
+            LOD lod = lods[i];
             int index = System.Array.IndexOf(indexLODs, i);
             if (index > -1)
             {
-                float lt = screenRelativeTransitionHeights[index];
-                newlod.screenRelativeTransitionHeight = lt;
-                newLodList.Add(newlod);
+                lod.screenRelativeTransitionHeight = screenRelativeTransitionHeights[index];
+                newLodList.Add(lod);
             }
 
-            for (int j = 0; j < newlod.renderers.Length; j++)
+            for (int j = 0; j < lod.renderers.Length; j++)
             {
-                Renderer r = newlod.renderers[j];
-                r.enabled = index > -1;
+                lod.renderers[j].enabled = index > -1;
             }
         }
 

@@ -1436,9 +1436,9 @@ public class Gameplay : MonoBehaviourSingleton<Gameplay>
 		if (this.next10000m == 0)
 		{
 			// Reference: http://stackoverflow.com/questions/7342862/c-rounding-to-next-greater-number
-			float mn = 10 * MathHelper.km2m;
-			float mx = Mathf.Ceil(this._totalDistance / mn);
-			this.next10000m = mx * mn;
+			float tenKm = 10 * MathHelper.km2m;
+			float steps = Mathf.Ceil(this._totalDistance / tenKm);
+			this.next10000m = steps * tenKm;
 		}
 		else if (this._totalDistance > this.next10000m)
 		{
@@ -1447,9 +1447,9 @@ public class Gameplay : MonoBehaviourSingleton<Gameplay>
 			
             GAManager.LogEvent ("Game", "Rewards Earned", string.Format ("10km [earnedCredits={0}]", earnedCredits));
             
-			float mn = 10 * MathHelper.km2m;
-			float mx = Mathf.Ceil(this._totalDistance / mn);
-			this.next10000m = mx * mn;
+			float tenKm = 10 * MathHelper.km2m;
+			float steps = Mathf.Ceil(this._totalDistance / tenKm);
+			this.next10000m = steps * tenKm;
 		}
 	}
 

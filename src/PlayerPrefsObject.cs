@@ -163,9 +163,9 @@ public class PlayerPrefsObject : PlayerPrefsObjectBase<PlayerPrefsObject>
             return;
         }
         
-        string pannelVersion = version();
+        string savedVersion = version();
 
-        switch(pannelVersion)
+        switch(savedVersion)
         {                                   
             case "1.2.2":
             case "1.2.1":
@@ -173,7 +173,7 @@ public class PlayerPrefsObject : PlayerPrefsObjectBase<PlayerPrefsObject>
                 break;
 
             default:
-                if(pannelVersion.IsNullOrEmpty() || pannelVersion != Application.version)
+                if(savedVersion.IsNullOrEmpty() || savedVersion != Application.version)
                 {
                     PlayerPrefsObject.DeleteAll();
                 }

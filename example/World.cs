@@ -11,7 +11,7 @@ using UnityEngine.UI;
 
 public static class World
 {
-    public const string FirstScene = "Menu";
+    public const string FirstScene = AppConst.menuSceneName;
 
     static Transform canvas;
 
@@ -31,9 +31,9 @@ public static class World
         Resources.RegisterPrefab("Core/GAManager", () => Go("GAManager").AddComponent<GAManager>().gameObject);
         Resources.RegisterPrefab("Core/AdManager", AdManagerPrefab);
 
-        SceneManager.RegisterScene("Menu", BuildMenu);
+        SceneManager.RegisterScene(AppConst.menuSceneName, BuildMenu);
         SceneManager.RegisterScene(AppConst.garageSceneName, BuildGarage);
-        SceneManager.RegisterScene("GameScene", BuildGameScene);
+        SceneManager.RegisterScene(AppConst.gameSceneName, BuildGameScene);
         SceneManager.RegisterScene(AppConst.citySceneName, BuildCity);
     }
 
@@ -42,7 +42,7 @@ public static class World
     /// </summary>
     public static void OpenScene(string[] a)
     {
-        if (a[0] == "GameScene")
+        if (a[0] == AppConst.gameSceneName)
         {
             GameScene.LoadSceneAsync(Enum.Parse<AppConst.GameMode>(a[1]), null, true);
         }

@@ -100,7 +100,7 @@ public class GPSNetworkView : MonoBehaviour
         {
             // The participant id, network id and clock are written before onSend. Receivers read
             // these three fields first, so keep this order.
-            writer.Clear("GPS_NV_UPDATE");
+            writer.Clear(GPSNetwork.GPS_NV_UPDATE_HEADER);
             writer.Write(participantId);
             writer.Write(networkId);
             writer.Write(GPSNetworkTime.clock);
@@ -152,7 +152,7 @@ public class GPSNetworkView : MonoBehaviour
         networkId = GetInstanceID();
         this.resource = resource;
 
-        writer = new GPSNetworkStreamWrite("GPS_NV_UPDATE");
+        writer = new GPSNetworkStreamWrite(GPSNetwork.GPS_NV_UPDATE_HEADER);
         isMine = true;
         initialized = true;
     }

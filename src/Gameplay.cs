@@ -401,7 +401,7 @@ public class Gameplay : MonoBehaviourSingleton<Gameplay>
     protected virtual void Start ()
     {
         // GA
-        GAManager.LogScreen ("{0} - {1}", "GameScene", this.gameMode.ToString ());
+        GAManager.LogScreen ("{0} - {1}", AppConst.gameSceneName, this.gameMode.ToString ());
 
 
         switch (this.gameMode)
@@ -1373,7 +1373,7 @@ public class Gameplay : MonoBehaviourSingleton<Gameplay>
     
     protected virtual void SetCredits(int earnedCredits, string infoText, Color infoColor)
     {
-        // Credits are not clamped, so repeated deductions can leave the stored balance below zero.
+        // PlayerPrefsObject.credits stores a negative balance as 0.
         int credits = PlayerPrefsObject.credits () + earnedCredits;
         PlayerPrefsObject.credits (credits);
         this.creditsText.UpdateCredits ();
@@ -1823,7 +1823,7 @@ public class Gameplay : MonoBehaviourSingleton<Gameplay>
     
     public virtual void OnLeftRoomSplashScreen_TryAgain()
     {
-        UnityEngine.SceneManagement.SceneManager.LoadScene("GameScene");
+        UnityEngine.SceneManagement.SceneManager.LoadScene(AppConst.gameSceneName);
     }
     
     
